@@ -5,7 +5,6 @@ using System.Text;
 using cBase;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using FdAppLibrary;
 using SAPbobsCOM;
 using System.Configuration;
 using System.Data.Common;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using cBase;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Globalization;
 using cBase;
-using cInt;
 using SAPbobsCOM;
 using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.VisualBasic;

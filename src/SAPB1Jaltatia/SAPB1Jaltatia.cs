@@ -20,11 +20,6 @@ namespace SAPB1Jaltatia
     /// </remarks>
     public partial class Sapb1 : BaseImplementation
     {
-        private static string EscapeSqlValue(string value)
-        {
-            return (value ?? string.Empty).Replace("'", "''");
-        }
-
         internal DataSet GetPendingPaymentsInst(string depSerie, string depNum, string company_id)
         {
             StringBuilder loSql = new StringBuilder();

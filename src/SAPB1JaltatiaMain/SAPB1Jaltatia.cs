@@ -2,13 +2,8 @@ using System;
 using System.Text;
 using System.Data;
 using cBase;
-using redecon.application.esfa;
-using redecon.application.esfa.Manager;
-using redecon.application.esfa.models;
-using cInt;
 using cls_helper;
 using Microsoft.VisualBasic;
-using redecon.application.esfa.models.factus;
 
 namespace SAPB1Jaltatia
 {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Data;
 using Microsoft.VisualBasic;
 using cBase;
-using redecon.application.esfa;
 using SAPbobsCOM;
 using cls_helper;
 using Microsoft.VisualBasic.CompilerServices;
@@ -306,6 +305,28 @@ namespace SAPB1Jaltatia
             }
             return docNum;
 
+        }
+
+        private string GetSapDocEntry(string theSeries, string theDocNum)
+        {
+            string sqlq;
+            string docEntry = "";
+            try
+            {
+                sqlq = "SELECT DocEntry FROM ";
+                if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["SAPLinkServer"]))
+                    sqlq = sqlq + "[" + ConfigurationManager.AppSettings["SAPLinkServer"] + "].";
+                sqlq = sqlq + "[" + ConfigurationManager.AppSettings["DIdbName"] + "].[dbo].[OINV] WHERE U_DoctoSerieAdmin = '" +
+                       EscapeSql(theSeries) + "' AND U_DoctoNoAdmin = '" + EscapeSql(theDocNum) + "'";
+
+                docEntry = GetSingleValue(sqlq);
+
+                MyLog.Log("GetSapDocEntry|" + sqlq + "|" + docEntry);
+            }
+            catch (Exception)
+            {
+            }
+            return docEntry;
         }
 
         private string GetAccCode(string account)

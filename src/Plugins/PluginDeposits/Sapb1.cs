@@ -1,10 +1,8 @@
 namespace SAPB1Jaltatia
 {
     using cBase;
-    using cInt;
     using Microsoft.VisualBasic;
     using Microsoft.VisualBasic.CompilerServices;
-    using redecon.application.esfa;
     using System;
     using System.Configuration;
     using System.Data;

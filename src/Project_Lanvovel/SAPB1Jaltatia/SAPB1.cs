@@ -3,8 +3,6 @@ using cBase;
 using System.Data;
 using System.Configuration;
 using SAPbobsCOM;
-using cInt.CommonInterfaces;
-using redecon.application.esfa;
 
 namespace SAPB1Jaltatia
 {

@@ -305,6 +305,28 @@ namespace SAPB1Jaltatia
             return retDS;
         }
 
+        internal DataSet GetPureSOdetail(string theDocEntry, string theCompany)
+        {
+            StringBuilder sbSQL = new StringBuilder();
+            DataSet retDS = new DataSet();
+
+            try
+            {
+                sbSQL.Append("SELECT item_code, price, quantity ");
+                sbSQL.Append("  FROM t_sale_order_row ");
+                sbSQL.Append("  WHERE doc_entry = '" + (theDocEntry ?? "").Replace("'", "''") + "'");
+                sbSQL.Append("  AND system_company_id = '" + (theCompany ?? "").Replace("'", "''") + "'");
+                cls_helper.MyLog.Log("GetPureSOdetail|" + sbSQL.ToString());
+                retDS.Tables.Add(DBManager.GetDatatable(sbSQL.ToString(), false, "t_sale_order_row", -1));
+            }
+            catch (Exception ex)
+            {
+                retDS = null;
+            }
+
+            return retDS;
+        }
+
         internal DataRow GetCreditNote(string theDocNum, string theSeries)
         {
             StringBuilder sbSQL = new StringBuilder();
@@ -470,6 +492,43 @@ namespace SAPB1Jaltatia
 
                 cls_helper.MyLog.Log("GetPendingInvoices|" + sbSQL.ToString());
                 retDS.Tables.Add(DBManager.GetDatatable(sbSQL.ToString(), false, "t_invoice", -1));
+            }
+            catch (Exception ex)
+            {
+                retDS = null;
+            }
+
+            return retDS;
+        }
+
+        internal DataSet GetPendingPureSalesOrders()
+        {
+            StringBuilder sbSQL = new StringBuilder();
+            DataSet retDS = new DataSet();
+
+            try
+            {
+                //-- Ordenes de venta nuevas (L) o pendientes (P)
+                sbSQL.Append(" SELECT a.doc_entry, ");
+                sbSQL.Append(" a.system_company_id, ");
+                sbSQL.Append(" a.doc_num, ");
+                sbSQL.Append(" a.series, ");
+                sbSQL.Append(" a.doc_type, ");
+                sbSQL.Append(" a.doc_date, ");
+                sbSQL.Append(" a.doc_due_date, ");
+                sbSQL.Append(" a.card_code, ");
+                sbSQL.Append(" a.comments, ");
+                sbSQL.Append(" a.ref1, ");
+                sbSQL.Append(" a.doc_rate, ");
+                sbSQL.Append(" a.doc_status, ");
+                sbSQL.Append(" b.vendedor_id as slp_code ");
+                sbSQL.Append(" FROM t_sale_order a,");
+                sbSQL.Append(" t_user b");
+                sbSQL.Append(" WHERE a.esfa_status in ('L','P')");
+                sbSQL.Append(" AND a.slp_code = b.user_id order by a.series, a.doc_num");
+
+                cls_helper.MyLog.Log("GetPendingPureSalesOrders|" + sbSQL.ToString());
+                retDS.Tables.Add(DBManager.GetDatatable(sbSQL.ToString(), false, "T_SALE_ORDER", -1));
             }
             catch (Exception ex)
             {
