@@ -42,9 +42,31 @@ namespace SAPB1Jaltatia.Tests
             foreach (string sql in statements) Db.ExecuteNonQuery(sql, -1);
         }
 
-        protected static DataRow Row(string sql)
+        protected static DataRow Get(string table, int docEntry)
         {
-            return Db.GetDatatable(sql, false, "row").Rows[0];
+            return Db.GetDatatable("SELECT * FROM " + table + " WHERE doc_entry = " + docEntry, false, table).Rows[0];
+        }
+
+        // A cash invoice of series FA with one line, pending; set changes its columns.
+        protected static void AddInvoice(int docEntry, int docNum, string set = null)
+        {
+            Run("INSERT INTO t_invoice (doc_entry, system_company_id, doc_num, series, canceled, hand_written, object_type, doc_date," +
+                " doc_due_date, card_code, card_name, doc_total, disc_sum, slp_code, esfa_status, payment_method_id, nit, comments)" +
+                " VALUES (" + docEntry + ",1," + docNum + ",'FA','N','N','13','2026-12-01','2026-12-31','C001','Cliente',112,0,'U1','0','EF','CF','venta')",
+                "INSERT INTO t_invoice_row (line_num, system_company_id, doc_entry, item_code, quantity, price, base_qty, whs_code)" +
+                " VALUES (0,1," + docEntry + ",'A1',2,50,56,'01')");
+            if (set != null) Run("UPDATE t_invoice SET " + set + " WHERE doc_entry = " + docEntry);
+        }
+
+        protected static void AddFel(string series, int docNum, string preimpreso = "'123456'")
+        {
+            Run("INSERT INTO T_FEL VALUES ('" + series + "'," + docNum + "," + preimpreso + ",'FELSERIE','AUT-1','x','Zona 1','Cliente')");
+        }
+
+        protected static void AddPayment(int docEntry, string status = "0")
+        {
+            Run("INSERT INTO t_payment (doc_entry, system_company_id, hand_written, doc_date, card_code, slp_code, esfa_status)" +
+                " VALUES (" + docEntry + ",1,'N','2026-12-01','C001','U1','" + status + "')");
         }
 
         // Changes one of the plug-in's settings for the duration of an action.
