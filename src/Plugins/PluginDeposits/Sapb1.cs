@@ -287,7 +287,7 @@ namespace SAPB1Jaltatia
                             }
                             if (Operators.ConditionalCompareObjectGreater(NewLateBinding.LateIndexGet(obj2, new object[] { "CHECK_SUM" }, null), 0, false))
                             {
-                                str2 = " DEP_CHK|" + this.DoDepositCheck((DataRow)obj2);
+                                str2 += " DEP_CHK|" + this.DoDepositCheck((DataRow)obj2);
                             }
                         }
                         else
