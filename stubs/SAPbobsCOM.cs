@@ -118,13 +118,18 @@ namespace SAPbobsCOM
             return 0;
         }
 
-        internal bool Exists(BoObjectTypes type, int key, string sql, object value)
+        // Keys 1 to the last one given are the ones Add() gave in this process.
+        internal bool Added(BoObjectTypes type, int key)
         {
             lock (LastKeys)
-                if (LastKeys.TryGetValue((int)type, out int last) && key > 0 && key <= last) return true;
+                return LastKeys.TryGetValue((int)type, out int last) && key > 0 && key <= last;
+        }
+
+        internal bool Found(string sql, object key)
+        {
             using (MySqlCommand command = new MySqlCommand(sql, _connection))
             {
-                command.Parameters.AddWithValue("@key", value);
+                command.Parameters.AddWithValue("@key", key);
                 return command.ExecuteScalar() != null;
             }
         }
@@ -223,7 +228,7 @@ namespace SAPbobsCOM
 
         public bool GetByKey(int docEntry)
         {
-            return _company.Exists(DocObjectCode, docEntry, "SELECT DocEntry FROM OINV WHERE DocEntry = @key", docEntry);
+            return _company.Added(DocObjectCode, docEntry) || _company.Found("SELECT DocEntry FROM OINV WHERE DocEntry = @key", docEntry);
         }
     }
 
@@ -238,7 +243,7 @@ namespace SAPbobsCOM
 
         public bool GetByKey(string cardCode)
         {
-            return _company.Exists(BoObjectTypes.oBusinessPartners, 0, "SELECT CardCode FROM OCRD WHERE CardCode = @key", cardCode);
+            return _company.Found("SELECT CardCode FROM OCRD WHERE CardCode = @key", cardCode);
         }
     }
 
