@@ -1,7 +1,8 @@
 // Stand-in for SAPbobsCOM, SAP Business One's DI API (a COM server with SAP behind it; not available here).
 // A plain stand-in, not a rebuilt SAP: only the types and members src/ uses. Connect() opens a MariaDB
-// connection to the company database; Add() gives the next key of its object type; GetByKey finds what was
-// added in this process or what OINV/OCRD hold; user field values refuse DBNull as the DI API does;
+// connection to the company database; Add() of an invoice writes it into OINV with the next DocEntry there,
+// Add() of another object gives the next key of its type; GetByKey finds what was added in this process or
+// what OINV/OCRD hold; user field values refuse DBNull as the DI API does;
 // deposits get the next AbsEntry; UDO records live in memory.
 using System;
 using System.Collections.Generic;
@@ -118,6 +119,23 @@ namespace SAPbobsCOM
             return 0;
         }
 
+        // An invoice goes into OINV, open, under the next DocEntry there (its DocNum too).
+        internal int AddInvoice(object series, object docNum)
+        {
+            using (MySqlCommand command = new MySqlCommand("SELECT COALESCE(MAX(DocEntry), 0) + 1 FROM OINV", _connection))
+            {
+                int key = Convert.ToInt32(command.ExecuteScalar());
+                command.CommandText = "INSERT INTO OINV (DocEntry, DocNum, DocStatus, U_DoctoSerieAdmin, U_DoctoNoAdmin)" +
+                                      " VALUES (@key, @key, 'O', @series, @docNum)";
+                command.Parameters.AddWithValue("@key", key);
+                command.Parameters.AddWithValue("@series", series ?? DBNull.Value);
+                command.Parameters.AddWithValue("@docNum", docNum ?? DBNull.Value);
+                command.ExecuteNonQuery();
+                _newObjectCode = key.ToString();
+            }
+            return 0;
+        }
+
         // Keys 1 to the last one given are the ones Add() gave in this process.
         internal bool Added(BoObjectTypes type, int key)
         {
@@ -218,6 +236,8 @@ namespace SAPbobsCOM
 
         public int Add()
         {
+            if (DocObjectCode == BoObjectTypes.oInvoices)
+                return _company.AddInvoice(UserFields.Fields.Item("U_DoctoSerieAdmin").Value, UserFields.Fields.Item("U_DoctoNoAdmin").Value);
             return _company.Add(DocObjectCode);
         }
 
