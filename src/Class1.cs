@@ -148,6 +148,7 @@ namespace SAPB1Jaltatia {
                 cls_helper.MyLog.Log("GetBank|" + qry + "|" + result);
 
             } catch (Exception ex) {
+                cls_helper.MyLog.LogError(ex, "GetBank");
             }
             return result;
         }
@@ -182,6 +183,7 @@ namespace SAPB1Jaltatia {
                 resultado.Tables.Add(DBManager.GetDatatable(sql.ToString(), false, "T_PAYMENT_X_DEPOSIT"));
 
             } catch (Exception ex) {
+                cls_helper.MyLog.LogError(ex, "GetInvPagos");
                 resultado = null;
             }
             return resultado;
@@ -196,6 +198,7 @@ namespace SAPB1Jaltatia {
                 result = GetSingleValue(qry);
                 cls_helper.MyLog.Log("GetRouteAccount|" + qry + "|" + result);
             } catch (Exception ex) {
+                cls_helper.MyLog.LogError(ex, "GetRouteAccount");
             }
             return result;
         }
@@ -209,7 +212,7 @@ namespace SAPB1Jaltatia {
                     cls_helper.MyLog.Log("SendInventoryTransfer");
                     var userRole = GetUserRole(Conversions.ToString(theDt["ROUTE_ID"]));
                     cls_helper.MyLog.Log("GetUserRole");
-                    if (ConfigurationManager.AppSettings["InventoryRequestRoles"].Contains(userRole)) {
+                    if (ConfigurationManager.AppSettings["InventoryRequestRoles"].Split(',').Select(role => role.Trim()).Contains(userRole)) {
                         oTransferDoc =
                             (StockTransfer)_erpConn.GetBusinessObject(BoObjectTypes.oInventoryTransferRequest);
                         oTransferDoc.DocObjectCode = BoObjectTypes.oInventoryTransferRequest;

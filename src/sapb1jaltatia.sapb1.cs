@@ -252,6 +252,8 @@ public partial class Sapb1 : BaseImplementation
 					_erpConn.GetNewObjectCode(out TransactionId);
                     if (Convert.ToInt32(theInvoice["object_type"]) != 14)
                         retVal = "[0] Factura Credito enviada |" + TransactionId;
+                    else
+                        retVal = "[0] Nota de credito enviada |" + TransactionId;
 				}
                 cls_helper.MyLog.Log(retVal);
             }

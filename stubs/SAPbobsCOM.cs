@@ -2,7 +2,8 @@
 // A plain stand-in, not a rebuilt SAP: only the types and members src/ uses. Connect() opens a MariaDB
 // connection to the company database; Add() of an invoice writes it into OINV with the next DocEntry there,
 // Add() of another object gives the next key of its type; GetByKey finds what was added in this process or
-// what OINV/OCRD hold; user field values refuse DBNull as the DI API does;
+// what OINV/OCRD hold, with the user fields that its last Update() kept; user field values refuse DBNull as the
+// DI API does;
 // deposits get the next AbsEntry; UDO records live in memory.
 using System;
 using System.Collections.Generic;
@@ -35,6 +36,7 @@ namespace SAPbobsCOM
     public class Company
     {
         private static readonly Dictionary<int, int> LastKeys = new Dictionary<int, int>();
+        private static readonly Dictionary<string, Dictionary<string, object>> UpdatedFields = new Dictionary<string, Dictionary<string, object>>();
         private MySqlConnection _connection;
         private int _lastErrorCode;
         private string _lastErrorMessage = "";
@@ -143,6 +145,20 @@ namespace SAPbobsCOM
                 return LastKeys.TryGetValue((int)type, out int last) && key > 0 && key <= last;
         }
 
+        // A document's user fields as its Update() left them, read back by GetByKey.
+        internal void KeepFields(BoObjectTypes type, int key, Fields fields)
+        {
+            lock (UpdatedFields)
+                UpdatedFields[type + "|" + key] = fields.Values();
+        }
+
+        internal void LoadFields(BoObjectTypes type, int key, Fields fields)
+        {
+            lock (UpdatedFields)
+                if (UpdatedFields.TryGetValue(type + "|" + key, out Dictionary<string, object> values))
+                    foreach (KeyValuePair<string, object> value in values) fields.Item(value.Key).Value = value.Value;
+        }
+
         internal bool Found(string sql, object key)
         {
             using (MySqlCommand command = new MySqlCommand(sql, _connection))
@@ -178,6 +194,13 @@ namespace SAPbobsCOM
             if (!_fields.TryGetValue(name, out Field field)) _fields[name] = field = new Field();
             return field;
         }
+
+        internal Dictionary<string, object> Values()
+        {
+            Dictionary<string, object> values = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, Field> field in _fields) values[field.Key] = field.Value.Value;
+            return values;
+        }
     }
 
     public class UserFields
@@ -210,6 +233,7 @@ namespace SAPbobsCOM
     public class Documents
     {
         private readonly Company _company;
+        private int _key;
 
         internal Documents(Company company)
         {
@@ -243,12 +267,17 @@ namespace SAPbobsCOM
 
         public int Update()
         {
+            _company.KeepFields(DocObjectCode, _key, UserFields.Fields);
             return 0;
         }
 
         public bool GetByKey(int docEntry)
         {
-            return _company.Added(DocObjectCode, docEntry) || _company.Found("SELECT DocEntry FROM OINV WHERE DocEntry = @key", docEntry);
+            if (!_company.Added(DocObjectCode, docEntry) && !_company.Found("SELECT DocEntry FROM OINV WHERE DocEntry = @key", docEntry))
+                return false;
+            _key = docEntry;
+            _company.LoadFields(DocObjectCode, docEntry, UserFields.Fields);
+            return true;
         }
     }
 

@@ -5,6 +5,7 @@ using System.Configuration;
 using System.Data;
 using cBase;
 using SAPB1Jaltatia;
+using SAPbobsCOM;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -67,6 +68,22 @@ namespace SAPB1Jaltatia.Tests
         {
             Run("INSERT INTO t_payment (doc_entry, system_company_id, hand_written, doc_date, card_code, slp_code, esfa_status)" +
                 " VALUES (" + docEntry + ",1,'N','2026-12-01','C001','U1','" + status + "')");
+        }
+
+        // A user field of an invoice in SAP, as the DI API reads it.
+        protected static object SapInvoiceField(int docEntry, string field)
+        {
+            Company company = new Company
+            {
+                Server = ConfigurationManager.AppSettings["DIdbServer"], CompanyDB = ConfigurationManager.AppSettings["DIdbName"],
+                DbUserName = ConfigurationManager.AppSettings["DIdbUserName"], DbPassword = ConfigurationManager.AppSettings["DIdbUserPwd"]
+            };
+            company.Connect();
+            Documents invoice = (Documents)company.GetBusinessObject(BoObjectTypes.oInvoices);
+            Assert.True(invoice.GetByKey(docEntry));
+            object value = invoice.UserFields.Fields.Item(field).Value;
+            company.Disconnect();
+            return value;
         }
 
         // Changes one of the plug-in's settings for the duration of an action.

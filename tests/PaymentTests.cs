@@ -28,7 +28,8 @@ namespace SAPB1Jaltatia.Tests
             AddPayment(13);
             Run("INSERT INTO t_payment_invoices VALUES (11,1,100,'FA',500,'DEP',100)",
                 "INSERT INTO t_payment_checks VALUES (12,1,100,'FA',500,'DEP',500,'R-0001','BI','1001','2026-12-02',50,'N')",
-                "INSERT INTO t_payment_x_deposit VALUES (13,1,100,'FA',500,'DEP','B-77','2026-12-02','BI',12,12,'2026-12-02')");
+                "INSERT INTO t_payment_x_deposit VALUES (13,1,100,'FA',500,'DEP','B-77','2026-12-02','BI',12,12,'2026-12-02')",
+                "INSERT INTO T_BANK_DEPOSIT (doc_entry, system_company_id, serie_id, doc_num, esfa_status, comments) VALUES (51,2,'DEP',500,'2','DEP_EF|7')");
 
             Assert.Equal("[0] Sincronizacion de pagos finalizado", Sap.SyncPayments());
 
@@ -40,6 +41,22 @@ namespace SAPB1Jaltatia.Tests
             DataRow deposit = Get("T_BANK_DEPOSIT", 50);
             Assert.Equal("2", deposit["esfa_status"]);
             Assert.Matches(@"^DEP_EF\|\d+ DEP_CHK\|\d+$", (string)deposit["comments"]);
+            Assert.Equal("DEP_EF|7", Get("T_BANK_DEPOSIT", 51)["comments"]);
+            Assert.IsType<DateTime>(SapInvoiceField(900, "U_FecBoleta1"));
+        }
+
+        [Fact]
+        public void SendsPaymentOfThreeChecksWithCents()
+        {
+            AddBankDeposit(0, 110.5m);
+            AddPayment(12);
+            Run("INSERT INTO t_payment_checks VALUES (12,1,100,'FA',500,'DEP',500,'R-0001','BI','1001','2026-12-02',50,'N')," +
+                "(12,1,100,'FA',500,'DEP',500,'R-0001','BI','1002','2026-12-02',50,'N'),(12,1,100,'FA',500,'DEP',500,'R-0001','BI','1003','2026-12-02',10.5,'N')");
+
+            Sap.SyncPayments();
+
+            Assert.Equal("1", Get("t_payment", 12)["esfa_status"]);
+            Assert.Equal("10.5", SapInvoiceField(900, "U_ChequeOB3"));
         }
 
         [Fact]
@@ -54,6 +71,7 @@ namespace SAPB1Jaltatia.Tests
 
             Assert.Equal("0", Get("t_payment", 14)["esfa_status"]);
             Assert.Equal(DBNull.Value, Get("t_payment", 14)["vm_reference"]);
+            Assert.Equal("0", Get("T_BANK_DEPOSIT", 50)["esfa_status"]);
         }
 
         [Fact]
@@ -66,6 +84,7 @@ namespace SAPB1Jaltatia.Tests
 
             Assert.Equal("1", Get("t_payment", 15)["esfa_status"]);
             Assert.NotEqual(DBNull.Value, Get("t_payment", 15)["vm_reference"]);
+            Assert.IsType<DateTime>(SapInvoiceField(900, "U_FecBoleta1"));
         }
 
         [Fact]

@@ -65,6 +65,7 @@ namespace SAPB1Jaltatia
             }
             catch (Exception ex)
             {
+                cls_helper.MyLog.LogError(ex, "GetPendingPaymentsInst");
                 loDs = null;
             }
             return loDs;
@@ -101,6 +102,7 @@ namespace SAPB1Jaltatia
             }
             catch (Exception ex)
             {
+                cls_helper.MyLog.LogError(ex, "GetPaymentInvoicesInst");
                 loDs = null;
             }
             return loDs;
@@ -136,6 +138,7 @@ namespace SAPB1Jaltatia
             }
             catch (Exception ex)
             {
+                cls_helper.MyLog.LogError(ex, "GetPaymentChecksInst");
                 loDs = null;
             }
             return loDs;
@@ -170,6 +173,7 @@ namespace SAPB1Jaltatia
             }
             catch (Exception ex)
             {
+                cls_helper.MyLog.LogError(ex, "GetPaymentDepositsInst");
                 loDs = null;
             }
             return loDs;
@@ -233,7 +237,7 @@ namespace SAPB1Jaltatia
                         DataTable loTable = new DataTable("DepositosPago");
 
                         loTable.Columns.Add("DEPOSIT_NUM", thePaymentDeposits["DEPOSIT_NUM"].GetType());
-                        loTable.Columns.Add("DEPOSIT_DATE", thePaymentDeposits["DEPOSIT_NUM"].GetType());
+                        loTable.Columns.Add("DEPOSIT_DATE", thePaymentDeposits["DEPOSIT_DATE"].GetType());
                         loTable.Columns.Add("BANK_ID", typeof(System.String));
                         loTable.Columns.Add("Monto", typeof(System.Double));
 

@@ -254,6 +254,8 @@ namespace SAPB1Jaltatia
                                                         cls_helper.MyLog.Log("Error al actualizar el pago de la factura " + R["vm_reference"] + ", Error:" + ex.Message);
                                                     }
                                                 }
+                                                else
+                                                    markAsError = true;
                                             }
                                             else
                                             {
@@ -282,7 +284,7 @@ namespace SAPB1Jaltatia
                                                         dsPago.Tables["T_PAYMENT_CHECKS"].Rows[0]["DEP_DOC_NUM"].ToString(),
                                                         R["SYSTEM_COMPANY_ID"].ToString());
 
-                                                if (DsPayment.Tables["t_payment"] != null && DsPayment.Tables["t_payment"].Rows.Count > 0)
+                                                if (iResult.Substring(0, 3) == "[0]" && DsPayment.Tables["t_payment"] != null && DsPayment.Tables["t_payment"].Rows.Count > 0)
                                                 {
                                                     SB.Length = 0;
                                                     SB.Append(" UPDATE " + System.Configuration.ConfigurationManager.AppSettings["eSFADB"] + ".dbo.t_payment ");
@@ -317,7 +319,7 @@ namespace SAPB1Jaltatia
                             if (iResult.Substring(0, 3) == "[0]")
                             {
                                 //Actualizo la tala eSFA -- t_invoice --  al detectar sincronizacion correcta
-                                if (Information.IsDBNull(R["error_code"]))
+                                if (Information.IsDBNull(R["error_code"]) || R["error_code"].ToString() != "9")
                                 {
                                     SB.Length = 0;
                                     SB.Append(" UPDATE t_invoice ");

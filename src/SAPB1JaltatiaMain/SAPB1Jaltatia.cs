@@ -151,7 +151,7 @@ namespace SAPB1Jaltatia
 
                         if (result.Substring(0,3) == "[0]")
                         {
-                            if (Information.IsDBNull(dr["error_code"]))
+                            if (Information.IsDBNull(dr["error_code"]) || !dr["error_code"].Equals("9"))
                             {
                                 query.Length = 0;
                                 query.Append(" UPDATE t_invoice ");

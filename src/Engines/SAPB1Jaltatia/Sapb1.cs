@@ -163,6 +163,7 @@ namespace SAPB1Jaltatia
                         catch (Exception ex)
                         {
                             MyLog.Log("error Depositos" + ex.Message);
+                            throw;
                         }
 
                     }
@@ -200,18 +201,19 @@ namespace SAPB1Jaltatia
                                 pago.Checks.UserFields.Fields.Item("U_TipoCK").Value = ConfigurationManager.AppSettings["TipoChequePagoFactura"];
 
                                 decimal checkSum = Conversions.ToDecimal(IRow["CHECK_SUM"]);
+                                // cheque del banco del deposito
+                                string depBank = GetIdBankDeposit(Conversions.ToString(IRow["DOC_NUM"]), Conversions.ToString(IRow["DOC_ENTRY"]), Conversions.ToString(IRow["RECEIPT_NUM"]));
+                                bool ownBank = GetBank(depBank) == depBank & Conversions.ToString(IRow["BANCK_CODE"]) == depBank;
 
                                 if (cont == 1)
-                                    if (datos_pago.Tables["T_PAYMENT_CHECKS"].Rows[cont - 1]["CHECK_DATE"].ToString() ==
-                                        "Y")
+                                    if (ownBank)
                                         documentMaster.UserFields.Fields.Item("U_Cheque").Value = checkSum.ToString();
                                     else
                                     {
                                         documentMaster.UserFields.Fields.Item("U_ChequeOB").Value = checkSum.ToString();
                                     }
                                 else if (cont == 2)
-                                    if (datos_pago.Tables["T_PAYMENT_CHECKS"].Rows[cont - 1]["CHECK_DATE"].ToString() ==
-                                        "Y")
+                                    if (ownBank)
                                         documentMaster.UserFields.Fields.Item("U_Cheque2").Value = checkSum.ToString();
                                     else
                                     {
@@ -219,16 +221,13 @@ namespace SAPB1Jaltatia
                                     }
                                 else
                                 {
-                                    if (datos_pago.Tables["T_PAYMENT_CHECKS"].Rows[cont - 1]["CHECK_DATE"].ToString() ==
-                                        "Y")
+                                    if (ownBank)
                                         documentMaster.UserFields.Fields.Item("U_Cheque3").Value =
-                                            ((int.Parse(documentMaster.UserFields.Fields.Item("U_Cheque3").Value
-                                                 .ToString()) + int.Parse(checkSum.ToString()))).ToString();
+                                            (Conversions.ToDecimal(documentMaster.UserFields.Fields.Item("U_Cheque3").Value) + checkSum).ToString();
                                     else
                                     {
                                         documentMaster.UserFields.Fields.Item("U_ChequeOB3").Value =
-                                            ((int.Parse(documentMaster.UserFields.Fields.Item("U_ChequeOB3").Value
-                                                 .ToString()) + int.Parse(checkSum.ToString()))).ToString();
+                                            (Conversions.ToDecimal(documentMaster.UserFields.Fields.Item("U_ChequeOB3").Value) + checkSum).ToString();
                                     }
                                 }
                                 cont = cont + 1;
@@ -239,6 +238,7 @@ namespace SAPB1Jaltatia
                         catch (Exception ex)
                         {
                             MyLog.Log("error Cheques" + ex.Message);
+                            throw;
                         }
 
                     }
@@ -262,15 +262,18 @@ namespace SAPB1Jaltatia
                     }
 
 
-                    _lErrCode = documentMaster.Update();
-
-                    if (_lErrCode != 0)
+                    if (msg.StartsWith("[0]"))
                     {
-                        MyLog.Log("Error al actulizar los campos de usuario de la factura");
-                        _erpConn.GetLastError(out _lErrCode, out _sErrMsg);
-                        msg = "[1] Error |" + _sErrMsg;
+                        _lErrCode = documentMaster.Update();
 
-                        MyLog.Log(msg);
+                        if (_lErrCode != 0)
+                        {
+                            MyLog.Log("Error al actulizar los campos de usuario de la factura");
+                            _erpConn.GetLastError(out _lErrCode, out _sErrMsg);
+                            msg = "[1] Error |" + _sErrMsg;
+
+                            MyLog.Log(msg);
+                        }
                     }
 
                 }
@@ -279,7 +282,7 @@ namespace SAPB1Jaltatia
             }
             catch (Exception ex)
             {
-                msg = "[9] Error |" + _sErrMsg + " VM_REFERENCE = " + Conversions.ToString(theSapDocEntry);
+                msg = "[9] Error |" + ex.Message + " VM_REFERENCE = " + Conversions.ToString(theSapDocEntry);
                 MyLog.Log(ex.Message);
             }
 
@@ -292,7 +295,10 @@ namespace SAPB1Jaltatia
             string docNum = "";
             try
             {
-                sqlq = "SELECT DocNum FROM [" + ConfigurationManager.AppSettings["DIdbName"] +
+                sqlq = "SELECT DocNum FROM ";
+                if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["SAPLinkServer"]))
+                    sqlq = sqlq + "[" + ConfigurationManager.AppSettings["SAPLinkServer"] + "].";
+                sqlq = sqlq + "[" + ConfigurationManager.AppSettings["DIdbName"] +
                            "].[dbo].[OINV] WHERE DocEntry = '" + EscapeSql(theDocEntry) + "'";
                     
                 docNum = GetSingleValue(sqlq);      

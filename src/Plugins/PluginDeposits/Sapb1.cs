@@ -61,6 +61,7 @@ namespace SAPB1Jaltatia
             {
                 ProjectData.SetProjectError(exception1);
                 Exception ex = exception1;
+                cls_helper.MyLog.LogError(ex, "GetDepositsInst");
                 set = null;
                 ProjectData.ClearProjectError();
             }
@@ -87,6 +88,7 @@ namespace SAPB1Jaltatia
             {
                 ProjectData.SetProjectError(exception1);
                 Exception ex = exception1;
+                cls_helper.MyLog.LogError(ex, "GetPendingDepositsInst");
                 set = null;
                 ProjectData.ClearProjectError();
             }
@@ -167,6 +169,7 @@ namespace SAPB1Jaltatia
                     base.WriteToUi("Total de Depositos " + pendingDepositsInst.Tables["t_bank_deposit"].Rows.Count.ToString());
                     foreach (object obj2 in pendingDepositsInst.Tables["t_bank_deposit"].Rows)
                     {
+                        bool allSent = true;
                         DataSet pendingPaymentsInst = this.GetPendingPaymentsInst(NewLateBinding.LateIndexGet(obj2, new object[] { "serie_id" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "doc_num" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "system_company_id" }, null).ToString());
                         if ((pendingPaymentsInst != null) && (pendingPaymentsInst.Tables["t_payment"].Rows.Count > 0))
                         {
@@ -197,6 +200,7 @@ namespace SAPB1Jaltatia
                                 }
                                 if (notInSap)
                                 {
+                                    allSent = false;
                                     continue;
                                 }
                                 if (paymentDepositsInst.Tables["t_payment_deposits"] != null)
@@ -219,6 +223,7 @@ namespace SAPB1Jaltatia
                                 }
                                 if (notInSap)
                                 {
+                                    allSent = false;
                                     continue;
                                 }
                                 if (paymentInvoicesInst.Tables["t_payment_invoices"] != null)
@@ -241,6 +246,7 @@ namespace SAPB1Jaltatia
                                 }
                                 if (notInSap)
                                 {
+                                    allSent = false;
                                     continue;
                                 }
                                 str = this.SendPaymentInst(row, paymentInvoicesInst.Tables["t_payment_invoices"], paymentChecksInst.Tables["t_payment_checks"], paymentDepositsInst.Tables["t_payment_deposits"], NewLateBinding.LateIndexGet(obj2, new object[] { "GLAccount" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "bank_id" }, null).ToString() + " " + NewLateBinding.LateIndexGet(obj2, new object[] { "account_num" }, null) + " " + NewLateBinding.LateIndexGet(obj2, new object[] { "receipt_num" }, null), NewLateBinding.LateIndexGet(obj2, new object[] { "receipt_num" }, null).ToString());
@@ -274,9 +280,14 @@ namespace SAPB1Jaltatia
                                     cls_helper.MyLog.Log(builder.ToString());
                                     this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
                                     str = "[1] Error en pago ";
+                                    allSent = false;
                                 }
                                 base.WriteToUi(str);
                             }
+                        }
+                        if (!allSent)
+                        {
+                            continue;
                         }
                         string str2 = "";
                         if (Operators.CompareString(ConfigurationManager.AppSettings["PostDeposit"], "1", false) == 0)
@@ -300,6 +311,7 @@ namespace SAPB1Jaltatia
                         builder.Append(" ,comments = '" + Strings.Mid(str2, 1, 100).Replace("'", "''") + "' ");
                         builder.Append(" WHERE SERIE_ID = '" + Convert.ToString(NewLateBinding.LateIndexGet(obj2, new object[] { "SERIE_ID" }, null)).Replace("'", "''") + "'");
                         builder.Append(" AND DOC_NUM = '" + Convert.ToString(NewLateBinding.LateIndexGet(obj2, new object[] { "DOC_NUM" }, null)).Replace("'", "''") + "'");
+                        builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(NewLateBinding.LateIndexGet(obj2, new object[] { "SYSTEM_COMPANY_ID" }, null)).Replace("'", "''") + "'");
                         base.WriteToUi(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("Depósito totalmente procesado ", NewLateBinding.LateIndexGet(obj2, new object[] { "serie_id" }, null)), "-"), NewLateBinding.LateIndexGet(obj2, new object[] { "doc_num" }, null))));
                         this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
                     }

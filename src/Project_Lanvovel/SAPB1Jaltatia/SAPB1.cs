@@ -87,6 +87,8 @@ namespace SAPB1Jaltatia
                             cls_helper.MyLog.Log("CheckPayments " + thePaymentChecks.Rows.Count.ToString());
                             for (int i = 0; i <= thePaymentChecks.Rows.Count - 1; i++)
                             {
+                                if (i > 0)
+                                    oPayment.Checks.Add();
                                 oPayment.Checks.CheckSum = Math.Round(Convert.ToDouble(thePaymentChecks.Rows[i]["sum_applied"]), precision);
                             }
                         } //If thePaymentChecks.Rows.Count > 0 Then
@@ -100,11 +102,13 @@ namespace SAPB1Jaltatia
                         {
                             cls_helper.MyLog.Log("DepositPayments " + thePaymentDeposits.Rows.Count.ToString());
                             int i = 0;
+                            int cashLines = (thePaymentCash != null) ? thePaymentCash.Rows.Count : 0;
                             
 
 
                                 oPayment.CashAccount = glAccount;
-                                oPayment.CashSum = 0;
+                                if (cashLines == 0)
+                                    oPayment.CashSum = 0;
 
                                 oPayment.Remarks = (string)(thePaymentDeposits.Rows[i]["DEP_SERIE"] + "|" + thePaymentDeposits.Rows[i]["DEP_DOC_NUM"]);
                                 oPayment.JournalRemarks = comments;
@@ -114,10 +118,10 @@ namespace SAPB1Jaltatia
                                 for (i = 0; i <= thePaymentDeposits.Rows.Count - 1; i++)
                                 {
 
-                                    if (i > 0)
+                                    if (cashLines + i > 0)
                                     {
                                         oPayment.Invoices.Add();
-                                        oPayment.Invoices.SetCurrentLine(i);
+                                        oPayment.Invoices.SetCurrentLine(cashLines + i);
                                     }
 
                                     oPayment.CashSum += Math.Round(Convert.ToDouble(thePaymentDeposits.Rows[i]["sum_applied"]), precision);

@@ -178,7 +178,7 @@ namespace SAPB1Jaltatia
                                 {
                                     DataTable dtChequesPayedSTG = new DataTable("DepositosPago");
                                     dtChequesPayedSTG.Columns.Add("DEPOSIT_NUM", thePaymentDeposits.Rows[paymnt]["DEPOSIT_NUM"].GetType());
-                                    dtChequesPayedSTG.Columns.Add("DEPOSIT_DATE", thePaymentDeposits.Rows[paymnt]["DEPOSIT_NUM"].GetType());
+                                    dtChequesPayedSTG.Columns.Add("DEPOSIT_DATE", thePaymentDeposits.Rows[paymnt]["DEPOSIT_DATE"].GetType());
                                     dtChequesPayedSTG.Columns.Add("BANK_ID", typeof(String));
                                     dtChequesPayedSTG.Columns.Add("Monto", typeof(double));
 
@@ -291,12 +291,12 @@ namespace SAPB1Jaltatia
                                     {
                                         if (depBank == existsDeposit & tipoDocBCO == depBank)
                                         {
-                                            int acumulado2 = int.Parse(theInv.UserFields.Fields.Item("U_Cheque3").Value.ToString()) + int.Parse(monto.ToString());
+                                            decimal acumulado2 = Convert.ToDecimal(theInv.UserFields.Fields.Item("U_Cheque3").Value) + Convert.ToDecimal(monto);
                                             theInv.UserFields.Fields.Item("U_Cheque3").Value = acumulado2.ToString();
                                         }
                                         else
                                         {
-                                            int acumulado2 = int.Parse(theInv.UserFields.Fields.Item("U_ChequeOB3").Value.ToString()) + int.Parse(monto.ToString());
+                                            decimal acumulado2 = Convert.ToDecimal(theInv.UserFields.Fields.Item("U_ChequeOB3").Value) + Convert.ToDecimal(monto);
                                             theInv.UserFields.Fields.Item("U_ChequeOB3").Value = acumulado2.ToString();
                                         }
                                     }

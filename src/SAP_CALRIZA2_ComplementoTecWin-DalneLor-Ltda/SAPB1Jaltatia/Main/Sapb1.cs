@@ -299,6 +299,7 @@ namespace SAPB1Jaltatia
             }
             catch (Exception ex)
             {
+                cls_helper.MyLog.LogError(ex, "GetCreditNoteDetail");
                 retDS = null;
             }
 
