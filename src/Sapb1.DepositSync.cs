@@ -57,13 +57,10 @@ namespace SAPB1Jaltatia
                     set.Tables.Add(this.DBManager.GetDatatable(builder.ToString(), false, "t_payment_deposits", -1));
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
                 cls_helper.MyLog.LogError(ex, "GetDepositsInst");
                 set = null;
-                ProjectData.ClearProjectError();
             }
             return set;
         }
@@ -84,20 +81,17 @@ namespace SAPB1Jaltatia
                 cls_helper.MyLog.Log("GetPendingDepositsInst|" + builder.ToString());
                 set.Tables.Add(this.DBManager.GetDatatable(builder.ToString(), false, "t_bank_deposit", -1));
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
                 cls_helper.MyLog.LogError(ex, "GetPendingDepositsInst");
                 set = null;
-                ProjectData.ClearProjectError();
             }
             return set;
         }
 
         internal string SyncDepositsInst()
         {
-            string str;
+            string result;
             StringBuilder builder = new StringBuilder();
             try
             {
@@ -105,23 +99,23 @@ namespace SAPB1Jaltatia
                 if ((depositsInst != null) && (depositsInst.Tables["t_payment_deposits"].Rows.Count > 0))
                 {
                     base.WriteToUi("Total de Depositos (SyncDepositsInst) " + depositsInst.Tables["t_payment_deposits"].Rows.Count.ToString());
-                    foreach (object obj2 in depositsInst.Tables["t_payment_deposits"].Rows)
+                    foreach (DataRow paymentDeposit in depositsInst.Tables["t_payment_deposits"].Rows)
                     {
-                        if (NewLateBinding.LateGet(obj2, null, "item", new object[] { "p_ESFA_STATUS" }, null, null, null).ToString() == "0")
+                        if (paymentDeposit["p_ESFA_STATUS"].ToString() == "0")
                         {
-                            str = this.SendPaymentDepositInst((DataRow)obj2, (DataRow)obj2, NewLateBinding.LateIndexGet(obj2, new object[] { "DEPOSIT_NUM" }, null).ToString());
-                            cls_helper.MyLog.Log(str);
-                            if (Operators.CompareString(str.Substring(0, 3), "[0]", false) == 0)
+                            result = this.SendPaymentDepositInst(paymentDeposit, paymentDeposit, paymentDeposit["DEPOSIT_NUM"].ToString());
+                            cls_helper.MyLog.Log(result);
+                            if (result.Substring(0, 3) == "[0]")
                             {
                                 builder.Length = 0;
                                 builder.Append(" UPDATE " + ConfigurationManager.AppSettings["eSFADB"] + ".dbo.t_payment ");
                                 builder.Append(" SET esfa_status = '1', ");
-                                builder.Append(" vm_reference = '" + str.Split(new char[] { '|' })[1].Trim().Replace("'", "''") + "' ");
-                                builder.Append(" WHERE DOC_ENTRY = '" + Convert.ToString(NewLateBinding.LateGet(obj2, null, "Item", new object[] { "P_DOC_ENTRY" }, null, null, null)).Replace("'", "''") + "'");
-                                builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(NewLateBinding.LateGet(obj2, null, "Item", new object[] { "P_SYSTEM_COMPANY_ID" }, null, null, null)).Replace("'", "''") + "'");
+                                builder.Append(" vm_reference = '" + result.Split(new char[] { '|' })[1].Trim().Replace("'", "''") + "' ");
+                                builder.Append(" WHERE DOC_ENTRY = '" + Convert.ToString(paymentDeposit["P_DOC_ENTRY"]).Replace("'", "''") + "'");
+                                builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(paymentDeposit["P_SYSTEM_COMPANY_ID"]).Replace("'", "''") + "'");
                                 cls_helper.MyLog.Log(builder.ToString());
                                 this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
-                                str = "[0] Pago sincronizado exitosamente ";
+                                result = "[0] Pago sincronizado exitosamente ";
                             }
                             else
                             {
@@ -129,14 +123,14 @@ namespace SAPB1Jaltatia
                                 builder.Append(" UPDATE " + ConfigurationManager.AppSettings["eSFADB"] + ".dbo.t_payment ");
                                 builder.Append(" SET esfa_status = '-', ");
                                 builder.Append(" error_code = '1', ");
-                                builder.Append(" error_description = '" + Strings.Mid(str.Substring(3).Trim().Replace("'", ""), 1, 100) + "' ");
-                                builder.Append(" WHERE DOC_ENTRY = '" + Convert.ToString(NewLateBinding.LateGet(obj2, null, "Item", new object[] { "P_DOC_ENTRY" }, null, null, null)).Replace("'", "''") + "'");
-                                builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(NewLateBinding.LateGet(obj2, null, "Item", new object[] { "P_SYSTEM_COMPANY_ID" }, null, null, null)).Replace("'", "''") + "'");
+                                builder.Append(" error_description = '" + Strings.Mid(result.Substring(3).Trim().Replace("'", ""), 1, 100) + "' ");
+                                builder.Append(" WHERE DOC_ENTRY = '" + Convert.ToString(paymentDeposit["P_DOC_ENTRY"]).Replace("'", "''") + "'");
+                                builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(paymentDeposit["P_SYSTEM_COMPANY_ID"]).Replace("'", "''") + "'");
                                 cls_helper.MyLog.Log(builder.ToString());
                                 this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
-                                str = "[1] Error en pago con deposito";
+                                result = "[1] Error en pago con deposito";
                             }
-                            base.WriteToUi(str);
+                            base.WriteToUi(result);
                         }
                     }
                 }
@@ -144,22 +138,19 @@ namespace SAPB1Jaltatia
                 {
                     cls_helper.MyLog.Log("No hay depósitos que realizar");
                 }
-                str = "[0] Sincronizacion de pagos con depositos finalizado";
+                result = "[0] Sincronizacion de pagos con depositos finalizado";
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
                 cls_helper.MyLog.LogError(ex, "SyncDepositsInst");
-                str = "[1] " + ex.Message;
-                ProjectData.ClearProjectError();
+                result = "[1] " + ex.Message;
             }
-            return str;
+            return result;
         }
 
         internal string SyncPaymentsDepInst()
         {
-            string str;
+            string result;
             StringBuilder builder = new StringBuilder();
             try
             {
@@ -167,13 +158,13 @@ namespace SAPB1Jaltatia
                 if ((pendingDepositsInst != null) && (pendingDepositsInst.Tables["t_bank_deposit"].Rows.Count > 0))
                 {
                     base.WriteToUi("Total de Depositos " + pendingDepositsInst.Tables["t_bank_deposit"].Rows.Count.ToString());
-                    foreach (object obj2 in pendingDepositsInst.Tables["t_bank_deposit"].Rows)
+                    foreach (DataRow deposit in pendingDepositsInst.Tables["t_bank_deposit"].Rows)
                     {
                         bool allSent = true;
-                        DataSet pendingPaymentsInst = this.GetPendingPaymentsInst(NewLateBinding.LateIndexGet(obj2, new object[] { "serie_id" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "doc_num" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "system_company_id" }, null).ToString());
+                        DataSet pendingPaymentsInst = this.GetPendingPaymentsInst(deposit["serie_id"].ToString(), deposit["doc_num"].ToString(), deposit["system_company_id"].ToString());
                         if ((pendingPaymentsInst != null) && (pendingPaymentsInst.Tables["t_payment"].Rows.Count > 0))
                         {
-                            base.WriteToUi(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("Total de pagos en depósito ", NewLateBinding.LateIndexGet(obj2, new object[] { "serie_id" }, null)), "-"), NewLateBinding.LateIndexGet(obj2, new object[] { "doc_num" }, null)), " "), pendingPaymentsInst.Tables["t_payment"].Rows.Count.ToString())));
+                            base.WriteToUi("Total de pagos en depósito " + deposit["serie_id"] + "-" + deposit["doc_num"] + " " + pendingPaymentsInst.Tables["t_payment"].Rows.Count.ToString());
                             foreach (DataRow row in pendingPaymentsInst.Tables["t_payment"].Rows)
                             {
                                 DataSet paymentInvoicesInst = this.GetPaymentInvoicesInst(Conversions.ToString(row["DOC_ENTRY"]), Conversions.ToString(row["SYSTEM_COMPANY_ID"]));
@@ -184,17 +175,17 @@ namespace SAPB1Jaltatia
                                 {
                                     if (paymentChecksInst.Tables["t_payment_checks"].Rows.Count > 0)
                                     {
-                                        int num3 = paymentChecksInst.Tables["t_payment_checks"].Rows.Count - 1;
-                                        int num2 = 0;
-                                        while (num2 <= num3)
+                                        int lastRow = paymentChecksInst.Tables["t_payment_checks"].Rows.Count - 1;
+                                        int i = 0;
+                                        while (i <= lastRow)
                                         {
-                                            if (Information.IsDBNull(paymentChecksInst.Tables["t_payment_checks"].Rows[num2]["VM_REFERENCE"]))
+                                            if (Information.IsDBNull(paymentChecksInst.Tables["t_payment_checks"].Rows[i]["VM_REFERENCE"]))
                                             {
-                                                base.WriteToUi(Conversions.ToString(Operators.ConcatenateObject("Factura no ha sido trasladada a SAP: DOC_ENTRY: ", row["DOC_ENTRY"])));
+                                                base.WriteToUi("Factura no ha sido trasladada a SAP: DOC_ENTRY: " + row["DOC_ENTRY"]);
                                                 notInSap = true;
                                                 break;
                                             }
-                                            num2++;
+                                            i++;
                                         }
                                     }
                                 }
@@ -207,17 +198,17 @@ namespace SAPB1Jaltatia
                                 {
                                     if (paymentDepositsInst.Tables["t_payment_deposits"].Rows.Count > 0)
                                     {
-                                        int num5 = paymentDepositsInst.Tables["t_payment_deposits"].Rows.Count - 1;
-                                        int num4 = 0;
-                                        while (num4 <= num5)
+                                        int lastRow = paymentDepositsInst.Tables["t_payment_deposits"].Rows.Count - 1;
+                                        int i = 0;
+                                        while (i <= lastRow)
                                         {
-                                            if (Information.IsDBNull(paymentDepositsInst.Tables["t_payment_deposits"].Rows[num4]["VM_REFERENCE"]))
+                                            if (Information.IsDBNull(paymentDepositsInst.Tables["t_payment_deposits"].Rows[i]["VM_REFERENCE"]))
                                             {
-                                                base.WriteToUi(Conversions.ToString(Operators.ConcatenateObject("Factura no ha sido trasladada a SAP: DOC_ENTRY: ", row["DOC_ENTRY"])));
+                                                base.WriteToUi("Factura no ha sido trasladada a SAP: DOC_ENTRY: " + row["DOC_ENTRY"]);
                                                 notInSap = true;
                                                 break;
                                             }
-                                            num4++;
+                                            i++;
                                         }
                                     }
                                 }
@@ -230,17 +221,17 @@ namespace SAPB1Jaltatia
                                 {
                                     if (paymentInvoicesInst.Tables["t_payment_invoices"].Rows.Count > 0)
                                     {
-                                        int num7 = paymentInvoicesInst.Tables["t_payment_invoices"].Rows.Count - 1;
-                                        int num6 = 0;
-                                        while (num6 <= num7)
+                                        int lastRow = paymentInvoicesInst.Tables["t_payment_invoices"].Rows.Count - 1;
+                                        int i = 0;
+                                        while (i <= lastRow)
                                         {
-                                            if (Information.IsDBNull(paymentInvoicesInst.Tables["t_payment_invoices"].Rows[num6]["VM_REFERENCE"]))
+                                            if (Information.IsDBNull(paymentInvoicesInst.Tables["t_payment_invoices"].Rows[i]["VM_REFERENCE"]))
                                             {
-                                                base.WriteToUi(Conversions.ToString(Operators.ConcatenateObject("Factura no ha sido trasladada a SAP: DOC_ENTRY: ", row["DOC_ENTRY"])));
+                                                base.WriteToUi("Factura no ha sido trasladada a SAP: DOC_ENTRY: " + row["DOC_ENTRY"]);
                                                 notInSap = true;
                                                 break;
                                             }
-                                            num6++;
+                                            i++;
                                         }
                                     }
                                 }
@@ -249,24 +240,24 @@ namespace SAPB1Jaltatia
                                     allSent = false;
                                     continue;
                                 }
-                                str = this.SendPaymentInst(row, paymentInvoicesInst.Tables["t_payment_invoices"], paymentChecksInst.Tables["t_payment_checks"], paymentDepositsInst.Tables["t_payment_deposits"], NewLateBinding.LateIndexGet(obj2, new object[] { "GLAccount" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "bank_id" }, null).ToString() + " " + NewLateBinding.LateIndexGet(obj2, new object[] { "account_num" }, null) + " " + NewLateBinding.LateIndexGet(obj2, new object[] { "receipt_num" }, null), NewLateBinding.LateIndexGet(obj2, new object[] { "receipt_num" }, null).ToString());
-                                cls_helper.MyLog.Log(str);
-                                if (str.Contains("[ORCT.Series]"))
+                                result = this.SendPaymentInst(row, paymentInvoicesInst.Tables["t_payment_invoices"], paymentChecksInst.Tables["t_payment_checks"], paymentDepositsInst.Tables["t_payment_deposits"], deposit["GLAccount"].ToString(), deposit["bank_id"].ToString() + " " + deposit["account_num"] + " " + deposit["receipt_num"], deposit["receipt_num"].ToString());
+                                cls_helper.MyLog.Log(result);
+                                if (result.Contains("[ORCT.Series]"))
                                 {
                                     Thread.Sleep(500);
-                                    str = this.SendPaymentInst(row, paymentInvoicesInst.Tables["t_payment_invoices"], paymentChecksInst.Tables["t_payment_checks"], paymentDepositsInst.Tables["t_payment_deposits"], NewLateBinding.LateIndexGet(obj2, new object[] { "GLAccount" }, null).ToString(), NewLateBinding.LateIndexGet(obj2, new object[] { "bank_id" }, null).ToString() + " " + NewLateBinding.LateIndexGet(obj2, new object[] { "account_num" }, null) + " " + NewLateBinding.LateIndexGet(obj2, new object[] { "receipt_num" }, null), NewLateBinding.LateIndexGet(obj2, new object[] { "receipt_num" }, null).ToString());
+                                    result = this.SendPaymentInst(row, paymentInvoicesInst.Tables["t_payment_invoices"], paymentChecksInst.Tables["t_payment_checks"], paymentDepositsInst.Tables["t_payment_deposits"], deposit["GLAccount"].ToString(), deposit["bank_id"].ToString() + " " + deposit["account_num"] + " " + deposit["receipt_num"], deposit["receipt_num"].ToString());
                                 }
-                                if (Operators.CompareString(str.Substring(0, 3), "[0]", false) == 0)
+                                if (result.Substring(0, 3) == "[0]")
                                 {
                                     builder.Length = 0;
                                     builder.Append(" UPDATE " + ConfigurationManager.AppSettings["eSFADB"] + ".dbo.t_payment ");
                                     builder.Append(" SET esfa_status = '1', ");
-                                    builder.Append(" vm_reference = '" + str.Split(new char[] { '|' })[1].Trim().Replace("'", "''") + "' ");
+                                    builder.Append(" vm_reference = '" + result.Split(new char[] { '|' })[1].Trim().Replace("'", "''") + "' ");
                                     builder.Append(" WHERE DOC_ENTRY = '" + Convert.ToString(row["DOC_ENTRY"]).Replace("'", "''") + "'");
                                     builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(row["SYSTEM_COMPANY_ID"]).Replace("'", "''") + "'");
                                     cls_helper.MyLog.Log(builder.ToString());
                                     this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
-                                    str = "[0] Pago sincronizado exitosamente ";
+                                    result = "[0] Pago sincronizado exitosamente ";
                                 }
                                 else
                                 {
@@ -274,45 +265,45 @@ namespace SAPB1Jaltatia
                                     builder.Append(" UPDATE " + ConfigurationManager.AppSettings["eSFADB"] + ".dbo.t_payment ");
                                     builder.Append(" SET esfa_status = '-', ");
                                     builder.Append(" error_code = '1', ");
-                                    builder.Append(" error_description = '" + Strings.Mid(str.Substring(3).Trim().Replace("'", ""), 1, 100) + "' ");
+                                    builder.Append(" error_description = '" + Strings.Mid(result.Substring(3).Trim().Replace("'", ""), 1, 100) + "' ");
                                     builder.Append(" WHERE DOC_ENTRY = '" + Convert.ToString(row["DOC_ENTRY"]).Replace("'", "''") + "'");
                                     builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(row["SYSTEM_COMPANY_ID"]).Replace("'", "''") + "'");
                                     cls_helper.MyLog.Log(builder.ToString());
                                     this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
-                                    str = "[1] Error en pago ";
+                                    result = "[1] Error en pago ";
                                     allSent = false;
                                 }
-                                base.WriteToUi(str);
+                                base.WriteToUi(result);
                             }
                         }
                         if (!allSent)
                         {
                             continue;
                         }
-                        string str2 = "";
-                        if (Operators.CompareString(ConfigurationManager.AppSettings["PostDeposit"], "1", false) == 0)
+                        string comments = "";
+                        if (ConfigurationManager.AppSettings["PostDeposit"] == "1")
                         {
-                            if (Operators.ConditionalCompareObjectGreater(NewLateBinding.LateIndexGet(obj2, new object[] { "CASH_SUM" }, null), 0, false))
+                            if (Convert.ToDecimal(deposit["CASH_SUM"]) > 0)
                             {
-                                str2 = "DEP_EF|" + this.DoDepositCash((DataRow)obj2);
+                                comments = "DEP_EF|" + this.DoDepositCash(deposit);
                             }
-                            if (Operators.ConditionalCompareObjectGreater(NewLateBinding.LateIndexGet(obj2, new object[] { "CHECK_SUM" }, null), 0, false))
+                            if (Convert.ToDecimal(deposit["CHECK_SUM"]) > 0)
                             {
-                                str2 += " DEP_CHK|" + this.DoDepositCheck((DataRow)obj2);
+                                comments += " DEP_CHK|" + this.DoDepositCheck(deposit);
                             }
                         }
                         else
                         {
-                            str2 = "SIN_DEP|NA";
+                            comments = "SIN_DEP|NA";
                         }
                         builder.Length = 0;
                         builder.Append(" UPDATE " + ConfigurationManager.AppSettings["eSFADB"] + ".dbo.t_bank_deposit ");
                         builder.Append(" SET esfa_status = '2' ");
-                        builder.Append(" ,comments = '" + Strings.Mid(str2, 1, 100).Replace("'", "''") + "' ");
-                        builder.Append(" WHERE SERIE_ID = '" + Convert.ToString(NewLateBinding.LateIndexGet(obj2, new object[] { "SERIE_ID" }, null)).Replace("'", "''") + "'");
-                        builder.Append(" AND DOC_NUM = '" + Convert.ToString(NewLateBinding.LateIndexGet(obj2, new object[] { "DOC_NUM" }, null)).Replace("'", "''") + "'");
-                        builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(NewLateBinding.LateIndexGet(obj2, new object[] { "SYSTEM_COMPANY_ID" }, null)).Replace("'", "''") + "'");
-                        base.WriteToUi(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("Depósito totalmente procesado ", NewLateBinding.LateIndexGet(obj2, new object[] { "serie_id" }, null)), "-"), NewLateBinding.LateIndexGet(obj2, new object[] { "doc_num" }, null))));
+                        builder.Append(" ,comments = '" + Strings.Mid(comments, 1, 100).Replace("'", "''") + "' ");
+                        builder.Append(" WHERE SERIE_ID = '" + Convert.ToString(deposit["SERIE_ID"]).Replace("'", "''") + "'");
+                        builder.Append(" AND DOC_NUM = '" + Convert.ToString(deposit["DOC_NUM"]).Replace("'", "''") + "'");
+                        builder.Append(" AND SYSTEM_COMPANY_ID = '" + Convert.ToString(deposit["SYSTEM_COMPANY_ID"]).Replace("'", "''") + "'");
+                        base.WriteToUi("Depósito totalmente procesado " + deposit["serie_id"] + "-" + deposit["doc_num"]);
                         this.DBManager.ExecuteNonQuery(builder.ToString(), -1);
                     }
                 }
@@ -320,17 +311,14 @@ namespace SAPB1Jaltatia
                 {
                     cls_helper.MyLog.Log("No hay depósitos que realizar");
                 }
-                str = "[0] Sincronizacion de pagos finalizado";
+                result = "[0] Sincronizacion de pagos finalizado";
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
                 cls_helper.MyLog.LogError(ex, "syncPayments");
-                str = "[1] " + ex.Message;
-                ProjectData.ClearProjectError();
+                result = "[1] " + ex.Message;
             }
-            return str;
+            return result;
         }
     }
 }
