@@ -176,18 +176,18 @@ namespace SAPB1Jaltatia
                                 }
                                 else
                                 {
-                                    DataTable dtChequesPayedSTG = new DataTable("DepositosPago");
-                                    dtChequesPayedSTG.Columns.Add("DEPOSIT_NUM", thePaymentDeposits.Rows[paymnt]["DEPOSIT_NUM"].GetType());
-                                    dtChequesPayedSTG.Columns.Add("DEPOSIT_DATE", thePaymentDeposits.Rows[paymnt]["DEPOSIT_DATE"].GetType());
-                                    dtChequesPayedSTG.Columns.Add("BANK_ID", typeof(String));
-                                    dtChequesPayedSTG.Columns.Add("Monto", typeof(double));
+                                    DataTable dtDepositosPayedSTG = new DataTable("DepositosPago");
+                                    dtDepositosPayedSTG.Columns.Add("DEPOSIT_NUM", thePaymentDeposits.Rows[paymnt]["DEPOSIT_NUM"].GetType());
+                                    dtDepositosPayedSTG.Columns.Add("DEPOSIT_DATE", thePaymentDeposits.Rows[paymnt]["DEPOSIT_DATE"].GetType());
+                                    dtDepositosPayedSTG.Columns.Add("BANK_ID", typeof(String));
+                                    dtDepositosPayedSTG.Columns.Add("Monto", typeof(double));
 
-                                    dtChequesPayedSTG.Rows.Add(new object[]{
+                                    dtDepositosPayedSTG.Rows.Add(new object[]{
                                             thePaymentDeposits.Rows[paymnt]["DEPOSIT_NUM"],
                                             thePaymentDeposits.Rows[paymnt]["DEPOSIT_DATE"],
                                             thePaymentDeposits.Rows[paymnt]["BANK_ID"],
                                             Math.Round(Convert.ToDouble(thePaymentDeposits.Rows[paymnt]["sum_applied"]), decimalPrec)} );
-                                    depositosPayed.Add(Convert.ToInt32(thePaymentDeposits.Rows[paymnt]["VM_REFERENCE"]), dtChequesPayedSTG);
+                                    depositosPayed.Add(Convert.ToInt32(thePaymentDeposits.Rows[paymnt]["VM_REFERENCE"]), dtDepositosPayedSTG);
                                 }
 
 
@@ -259,15 +259,15 @@ namespace SAPB1Jaltatia
                             {
                                 foreach (System.Data.DataRow dr in invCheq.Value.Rows)
                                 {
-                                    string existsDeposit = GetIdBankDeposit(Convert.ToString(dr["DOC_NUM"]), Convert.ToString(dr["doc_entry"]), Convert.ToString(dr["receipt_num"]));
-                                    string depBank = GetBank(existsDeposit);
+                                    string depositBank = GetIdBankDeposit(Convert.ToString(dr["DOC_NUM"]), Convert.ToString(dr["doc_entry"]), Convert.ToString(dr["receipt_num"]));
+                                    string sapBank = GetBank(depositBank);
 
                                     object monto = dr["Monto"];
 
                                     string tipoDocBCO = Convert.ToString(dr["BANCK_CODE"]);
                                     if (Convert.ToInt32(dr["NumeroCheque"]) == 1)
                                     {
-                                        if (depBank == existsDeposit & tipoDocBCO == depBank)
+                                        if (sapBank == depositBank & tipoDocBCO == sapBank)
                                         {
                                             theInv.UserFields.Fields.Item("U_Cheque").Value = monto.ToString();
                                         }
@@ -278,7 +278,7 @@ namespace SAPB1Jaltatia
                                     }
                                     else if (Convert.ToInt32(dr["NumeroCheque"]) == 2)
                                     {
-                                        if (depBank == existsDeposit & tipoDocBCO == depBank)
+                                        if (sapBank == depositBank & tipoDocBCO == sapBank)
                                         {
                                             theInv.UserFields.Fields.Item("U_Cheque2").Value = monto.ToString();
                                         }
@@ -289,7 +289,7 @@ namespace SAPB1Jaltatia
                                     }
                                     else
                                     {
-                                        if (depBank == existsDeposit & tipoDocBCO == depBank)
+                                        if (sapBank == depositBank & tipoDocBCO == sapBank)
                                         {
                                             decimal acumulado2 = Convert.ToDecimal(theInv.UserFields.Fields.Item("U_Cheque3").Value) + Convert.ToDecimal(monto);
                                             theInv.UserFields.Fields.Item("U_Cheque3").Value = acumulado2.ToString();
@@ -318,18 +318,18 @@ namespace SAPB1Jaltatia
                             {
                                 if (theInv.GetByKey(invDep.Key))
                                 {
-                                    int vesesRec = 1;
+                                    int index = 1;
                                     foreach (System.Data.DataRow dr in invDep.Value.Rows)
                                     {
                                         object monto = dr["Monto"];
-                                        if (vesesRec == 1)
+                                        if (index == 1)
                                         {
                                             theInv.UserFields.Fields.Item("U_ValTransf").Value = monto.ToString();
                                             theInv.UserFields.Fields.Item("U_Boleta1").Value = dr["DEPOSIT_NUM"];
                                             theInv.UserFields.Fields.Item("U_FecBoleta1").Value = dr["DEPOSIT_DATE"];
                                             theInv.UserFields.Fields.Item("U_BcoBoleta1").Value = dr["BANK_ID"].ToString();
                                         }
-                                        else if (vesesRec == 2)
+                                        else if (index == 2)
                                         {
                                             theInv.UserFields.Fields.Item("U_ValTransf2").Value = monto.ToString();
                                             theInv.UserFields.Fields.Item("U_Boleta2").Value = dr["DEPOSIT_NUM"];
@@ -343,7 +343,7 @@ namespace SAPB1Jaltatia
                                             theInv.UserFields.Fields.Item("U_FecBoleta3").Value = dr["DEPOSIT_DATE"];
                                             theInv.UserFields.Fields.Item("U_BcoBoleta3").Value = dr["BANK_ID"].ToString();
                                         }
-                                        vesesRec = vesesRec + 1;
+                                        index = index + 1;
                                     }
 
                                     if (theInv.Update() != 0)

@@ -19,10 +19,10 @@ namespace SAPB1Jaltatia
                 if (dsInvoices.Tables["t_invoice"].Rows.Count > 0)
                 {
                     MyLog.Log("Total Invoices " +dsInvoices.Tables[0].Rows.Count.ToString());
-                    bool credNotfound = false;
+                    bool creditNoteFound = false;
                     foreach (DataRow dr in dsInvoices.Tables["t_invoice"].Rows)
                     {
-                        credNotfound = false;
+                        creditNoteFound = false;
                         MyLog.Log("Procesando Factura " +dr["DOC_ENTRY"]);
 
                         if (dr["CANCELED"].ToString() == "Y")
@@ -96,7 +96,7 @@ namespace SAPB1Jaltatia
                                 continue;
                             }
                             else
-                                credNotfound = true;
+                                creditNoteFound = true;
                         }
                         else
                             continue;
@@ -108,7 +108,7 @@ namespace SAPB1Jaltatia
 
                         if (dr["OBJECT_TYPE"].ToString() == "2")
                             MyLog.Log("Factura credito encontrada DocEntry: " +dr["DOC_ENTRY"]);
-                        else if (!credNotfound & ((dsPayments.Tables["T_PAYMENT_INVOICES"].Rows.Count == 0) & (dsPayments.Tables["T_PAYMENT_X_DEPOSIT"].Rows.Count == 0) & (dsPayments.Tables["T_PAYMENT_CHECKS"].Rows.Count == 0)))
+                        else if (!creditNoteFound & ((dsPayments.Tables["T_PAYMENT_INVOICES"].Rows.Count == 0) & (dsPayments.Tables["T_PAYMENT_X_DEPOSIT"].Rows.Count == 0) & (dsPayments.Tables["T_PAYMENT_CHECKS"].Rows.Count == 0)))
                         {
                             result = "[2] Factura no tiene pagos asociados |" +dr["DOC_NUM"];
                             MyLog.Log("No hay pagos asociados para la Factura " +dr["DOC_ENTRY"]);
@@ -141,7 +141,7 @@ namespace SAPB1Jaltatia
 
                             if (grabar)
                             {
-                                if (credNotfound)
+                                if (creditNoteFound)
                                 {
                                     MyLog.Log("Enviando a Sap la Factura cancelada" +dr["DOC_ENTRY"]);
                                     result = this.SendInvoiceCanceled(dr,dsInvoice.Tables["t_invoice_row"]);

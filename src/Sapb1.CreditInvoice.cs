@@ -248,12 +248,12 @@ public partial class Sapb1 : BaseImplementation
 
 				else
 				{
-					string TransactionId = "";
-					_erpConn.GetNewObjectCode(out TransactionId);
+					string newKey = "";
+					_erpConn.GetNewObjectCode(out newKey);
                     if (Convert.ToInt32(theInvoice["object_type"]) != 14)
-                        retVal = "[0] Factura Credito enviada |" + TransactionId;
+                        retVal = "[0] Factura Credito enviada |" + newKey;
                     else
-                        retVal = "[0] Nota de credito enviada |" + TransactionId;
+                        retVal = "[0] Nota de credito enviada |" + newKey;
 				}
                 cls_helper.MyLog.Log(retVal);
             }

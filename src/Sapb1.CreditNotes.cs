@@ -132,28 +132,28 @@ namespace SAPB1Jaltatia
                     }
 
                     //-- 1. Get Credit Note entity
-                    SAPbobsCOM.Documents vInvoice = (Documents)_erpConn.GetBusinessObject(BoObjectTypes.oCreditNotes);
-                    vInvoice.DocType = BoDocumentTypes.dDocument_Items;
+                    SAPbobsCOM.Documents creditNote = (Documents)_erpConn.GetBusinessObject(BoObjectTypes.oCreditNotes);
+                    creditNote.DocType = BoDocumentTypes.dDocument_Items;
                     if (Convert.ToString(theDt["hand_written"]) == "Y")
-                        vInvoice.HandWritten = SAPbobsCOM.BoYesNoEnum.tYES;
+                        creditNote.HandWritten = SAPbobsCOM.BoYesNoEnum.tYES;
                     else
                     {
-                        vInvoice.HandWritten = SAPbobsCOM.BoYesNoEnum.tNO;
+                        creditNote.HandWritten = SAPbobsCOM.BoYesNoEnum.tNO;
                     }
 
                     //-- 2. Cabecera de la nota de credito
-                    vInvoice.OriginalRefNo = dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"].ToString();
-                    vInvoice.OriginalRefDate = Convert.ToDateTime(dtInvoice.Tables["T_INVOICE"].Rows[0]["DOC_DATE"]);
-                    vInvoice.DocDate = Convert.ToDateTime(theDt["doc_date"]);
-                    vInvoice.DocDueDate = Convert.ToDateTime(theDt["doc_due_date"]);
-                    vInvoice.TaxDate = Convert.ToDateTime(theDt["doc_date"]);
+                    creditNote.OriginalRefNo = dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"].ToString();
+                    creditNote.OriginalRefDate = Convert.ToDateTime(dtInvoice.Tables["T_INVOICE"].Rows[0]["DOC_DATE"]);
+                    creditNote.DocDate = Convert.ToDateTime(theDt["doc_date"]);
+                    creditNote.DocDueDate = Convert.ToDateTime(theDt["doc_due_date"]);
+                    creditNote.TaxDate = Convert.ToDateTime(theDt["doc_date"]);
 
                     //NIT y  NOMBRE de la factura
-                    vInvoice.UserFields.Fields.Item("U_SNNit").Value = dtInvoice.Tables["T_INVOICE"].Rows[0]["NIT"];
-                    vInvoice.UserFields.Fields.Item("U_SNNombre").Value = dtInvoice.Tables["T_INVOICE"].Rows[0]["CARD_NAME"];
+                    creditNote.UserFields.Fields.Item("U_SNNit").Value = dtInvoice.Tables["T_INVOICE"].Rows[0]["NIT"];
+                    creditNote.UserFields.Fields.Item("U_SNNombre").Value = dtInvoice.Tables["T_INVOICE"].Rows[0]["CARD_NAME"];
 
 
-                    vInvoice.UserFields.Fields.Item("U_DoctoGenServ").Value = "N";
+                    creditNote.UserFields.Fields.Item("U_DoctoGenServ").Value = "N";
 
                     //-- Obtener informacion de documento FEL
                     DataSet dsFel = GetFelDocumentInvoice(theDt["doc_num"].ToString(), theDt["series"].ToString());
@@ -161,7 +161,7 @@ namespace SAPB1Jaltatia
                     {
                         try
                         {
-                            vInvoice.UserFields.Fields.Item("U_DoctoNo").Value = dsFel.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"];
+                            creditNote.UserFields.Fields.Item("U_DoctoNo").Value = dsFel.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"];
                         }
                         catch (Exception ex)
                         {
@@ -179,35 +179,35 @@ namespace SAPB1Jaltatia
                     DataSet dsFelResolution = GetFelResolutionData(dsFel.Tables["T_FEL"].Rows[0]["SERIES"].ToString());
                     if (dsFelResolution.Tables["FE_RES"].Rows.Count > 0)
                     {
-                        vInvoice.UserFields.Fields.Item("U_FE_Establecimiento").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["U_CodigoEst"];
-                        vInvoice.UserFields.Fields.Item("U_DoctoNoAdmin").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["U_Siguiente"].ToString();
-                        vInvoice.UserFields.Fields.Item("U_DoctoSerieAdmin").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["U_Serie"];
-                        vInvoice.UserFields.Fields.Item("U_FE_Status").Value = "02";
-                        vInvoice.UserFields.Fields.Item("U_FE_Mensaje").Value = "Documento creado exitosamente | Respuesta XML Guatefacturas = " + dsFel.Tables["T_FEL"].Rows[0]["ADENDA1"].ToString().Replace("&lt;", "<").Replace("&gt;", ">");
-                        vInvoice.UserFields.Fields.Item("U_Direccion").Value = dsFel.Tables["T_FEL"].Rows[0]["ADDRESS"];
-                        vInvoice.UserFields.Fields.Item("U_Nombre").Value = dsFel.Tables["T_FEL"].Rows[0]["CARD_NAME"];
-                        vInvoice.UserFields.Fields.Item("U_FE_IDGFace").Value = dsFel.Tables["T_FEL"].Rows[0]["FEL_AUT"];
-                        vInvoice.UserFields.Fields.Item("U_DoctoSerie").Value = dsFel.Tables["T_FEL"].Rows[0]["FEL_SERIE"];
-                        vInvoice.UserFields.Fields.Item("U_DoctoFiscal").Value = "S";
-                        vInvoice.UserFields.Fields.Item("U_FE_Res").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["Code"];
-                        vInvoice.UserFields.Fields.Item("U_NCSerie").Value =  dsFelResolution.Tables["FE_RES"].Rows[0]["U_Serie"];
+                        creditNote.UserFields.Fields.Item("U_FE_Establecimiento").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["U_CodigoEst"];
+                        creditNote.UserFields.Fields.Item("U_DoctoNoAdmin").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["U_Siguiente"].ToString();
+                        creditNote.UserFields.Fields.Item("U_DoctoSerieAdmin").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["U_Serie"];
+                        creditNote.UserFields.Fields.Item("U_FE_Status").Value = "02";
+                        creditNote.UserFields.Fields.Item("U_FE_Mensaje").Value = "Documento creado exitosamente | Respuesta XML Guatefacturas = " + dsFel.Tables["T_FEL"].Rows[0]["ADENDA1"].ToString().Replace("&lt;", "<").Replace("&gt;", ">");
+                        creditNote.UserFields.Fields.Item("U_Direccion").Value = dsFel.Tables["T_FEL"].Rows[0]["ADDRESS"];
+                        creditNote.UserFields.Fields.Item("U_Nombre").Value = dsFel.Tables["T_FEL"].Rows[0]["CARD_NAME"];
+                        creditNote.UserFields.Fields.Item("U_FE_IDGFace").Value = dsFel.Tables["T_FEL"].Rows[0]["FEL_AUT"];
+                        creditNote.UserFields.Fields.Item("U_DoctoSerie").Value = dsFel.Tables["T_FEL"].Rows[0]["FEL_SERIE"];
+                        creditNote.UserFields.Fields.Item("U_DoctoFiscal").Value = "S";
+                        creditNote.UserFields.Fields.Item("U_FE_Res").Value = dsFelResolution.Tables["FE_RES"].Rows[0]["Code"];
+                        creditNote.UserFields.Fields.Item("U_NCSerie").Value =  dsFelResolution.Tables["FE_RES"].Rows[0]["U_Serie"];
 
-                        vInvoice.NumAtCard = dsFel.Tables["T_FEL"].Rows[0]["FEL_SERIE"] + "-" + dsFel.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"];
-                        cls_helper.MyLog.Log("vInvoice.NumAtCard: " + vInvoice.NumAtCard);
-                        cls_helper.MyLog.Log("vInvoice.UserFields.Fields.Item(U_NCSerie).Value " + vInvoice.UserFields.Fields.Item("U_NCSerie").Value);
+                        creditNote.NumAtCard = dsFel.Tables["T_FEL"].Rows[0]["FEL_SERIE"] + "-" + dsFel.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"];
+                        cls_helper.MyLog.Log("creditNote.NumAtCard: " + creditNote.NumAtCard);
+                        cls_helper.MyLog.Log("creditNote.UserFields.Fields.Item(U_NCSerie).Value " + creditNote.UserFields.Fields.Item("U_NCSerie").Value);
                     }
 
-                    vInvoice.Comments = theDt["comments"] + ", serie: " + theDt["series"] + ", numero: " + theDt["doc_num"] + ", doc eSFA: " + theDt["doc_entry"]; //--nota de credito hh serie, numero y doc eSFA
-                    vInvoice.CardCode = theDt["card_code"].ToString();
-                    vInvoice.SalesPersonCode = Convert.ToInt32(GetSlpCodeByUser(theDt["slp_code"].ToString()));
-                    vInvoice.DocObjectCode = BoObjectTypes.oCreditNotes;
-                    vInvoice.UserFields.Fields.Item("U_Reversion").Value = "ANULACION";
-                    vInvoice.UserFields.Fields.Item("U_Motivo").Value = "10";//-- default para ventas
-                    vInvoice.UserFields.Fields.Item("U_DoctoRefNo").Value = GetDocNum(dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"].ToString());
-                    vInvoice.UserFields.Fields.Item("U_DoctoRef").Value = "00003";//-- default para ventas
+                    creditNote.Comments = theDt["comments"] + ", serie: " + theDt["series"] + ", numero: " + theDt["doc_num"] + ", doc eSFA: " + theDt["doc_entry"]; //--nota de credito hh serie, numero y doc eSFA
+                    creditNote.CardCode = theDt["card_code"].ToString();
+                    creditNote.SalesPersonCode = Convert.ToInt32(GetSlpCodeByUser(theDt["slp_code"].ToString()));
+                    creditNote.DocObjectCode = BoObjectTypes.oCreditNotes;
+                    creditNote.UserFields.Fields.Item("U_Reversion").Value = "ANULACION";
+                    creditNote.UserFields.Fields.Item("U_Motivo").Value = "10";//-- default para ventas
+                    creditNote.UserFields.Fields.Item("U_DoctoRefNo").Value = GetDocNum(dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"].ToString());
+                    creditNote.UserFields.Fields.Item("U_DoctoRef").Value = "00003";//-- default para ventas
 
-                    vInvoice.UserFields.Fields.Item("U_FE_MP_Concepto").Value = "02";
-                    vInvoice.UserFields.Fields.Item("U_FE_MP_DocVin").Value = GetDocNum(dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"].ToString());
+                    creditNote.UserFields.Fields.Item("U_FE_MP_Concepto").Value = "02";
+                    creditNote.UserFields.Fields.Item("U_FE_MP_DocVin").Value = GetDocNum(dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"].ToString());
 
                     //-- 3. Obtener informacion del detalle para crear nota de credito
                     DataSet dsInvoiceDetail = GetInvoiceDetail(dtInvoice.Tables["T_INVOICE"].Rows[0]["DOC_ENTRY"].ToString(), dtInvoice.Tables["T_INVOICE"].Rows[0]["SYSTEM_COMPANY_ID"].ToString());
@@ -218,20 +218,20 @@ namespace SAPB1Jaltatia
                         for (int i = 0; i < dsInvoiceDetail.Tables[0].Rows.Count; i++)
                         {
                             if (i > 0)
-                                vInvoice.Lines.Add();
+                                creditNote.Lines.Add();
                             
 
-                            vInvoice.Lines.BaseType = (int)SAPbobsCOM.BoObjectTypes.oInvoices;
-                            vInvoice.Lines.BaseEntry = Convert.ToInt32(dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"]);
-                            vInvoice.Lines.BaseLine = i;
+                            creditNote.Lines.BaseType = (int)SAPbobsCOM.BoObjectTypes.oInvoices;
+                            creditNote.Lines.BaseEntry = Convert.ToInt32(dtInvoice.Tables["T_INVOICE"].Rows[0]["VM_REFERENCE"]);
+                            creditNote.Lines.BaseLine = i;
 
                             //-- Campo utilizado unicamente para saber que es un lote a procesar
-                            vInvoice.Lines.UserFields.Fields.Item("U_Tipo").Value = "B";
+                            creditNote.Lines.UserFields.Fields.Item("U_Tipo").Value = "B";
                         }
 
                     }
 
-                    _lRetCode = vInvoice.Add();
+                    _lRetCode = creditNote.Add();
 
                     //-- Procesar errores si los hay
                     if (_lRetCode != 0)

@@ -250,9 +250,9 @@ namespace SAPB1Jaltatia {
                             /*vinculacion contra solicitud*/
                             if (theDt["DOC_TYPE"].ToString() == "TR") {
                                 cls_helper.MyLog.Log($"solicitud: {theDt["USER_NAME"].ToString().Split('|')[0]}");
-                                var billRequest = Convert.ToDecimal(theDt["USER_NAME"].ToString().Split('|')[0]);
-                                cls_helper.MyLog.Log($"BASE_ENTRY: {billRequest}");
-                                oTransferDoc.Lines.BaseEntry = Convert.ToInt32(billRequest);
+                                var requestEntry = Convert.ToDecimal(theDt["USER_NAME"].ToString().Split('|')[0]);
+                                cls_helper.MyLog.Log($"BASE_ENTRY: {requestEntry}");
+                                oTransferDoc.Lines.BaseEntry = Convert.ToInt32(requestEntry);
                                 cls_helper.MyLog.Log($"BASE_LINE: {theDtDetail.Rows[i]["ERP"]}");
                                 oTransferDoc.Lines.BaseLine = Conversions.ToInteger(theDtDetail.Rows[i]["ERP"]);
                                 cls_helper.MyLog.Log($"BASE_TYPE: {theDtDetail.Rows[i]["ERP"]}");

@@ -303,7 +303,7 @@ namespace SAPB1Jaltatia
                     
                 docNum = GetSingleValue(sqlq);      
 
-                MyLog.Log("GetSlpCodeVendor|" + sqlq + "|" + docNum);
+                MyLog.Log("GetDocNum|" + sqlq + "|" + docNum);
             }
 
             catch (Exception)
@@ -396,7 +396,7 @@ namespace SAPB1Jaltatia
         internal string GetSlpCodeByUser(string theUser)
         {
             StringBuilder stract = new StringBuilder();
-            var strSlpBPLId = "";
+            var slpCode = "";
 
             try
             {
@@ -404,20 +404,20 @@ namespace SAPB1Jaltatia
                 stract.Append("  FROM T_USER ");
                 stract.Append("  WHERE USER_ID = '" + EscapeSql(theUser) + "'");
 
-                strSlpBPLId = GetSingleValue(stract.ToString());
+                slpCode = GetSingleValue(stract.ToString());
 
                 MyLog.Log(stract.ToString());
             }
             catch (Exception)
             {
             }
-            return strSlpBPLId;
+            return slpCode;
         }
 
         internal string GetSlpCodeByRoute(string theRoute)
         {
             StringBuilder stract = new StringBuilder();
-            var strSlpBPLId = "";
+            var slpCode = "";
 
             try
             {
@@ -425,14 +425,14 @@ namespace SAPB1Jaltatia
                 stract.Append("  FROM T_USER a join T_ROUTE b on a.user_id = b.sale_employee_id ");
                 stract.Append($"  WHERE b.route_id = '{EscapeSql(theRoute)}'");
 
-                strSlpBPLId = GetSingleValue(stract.ToString());
+                slpCode = GetSingleValue(stract.ToString());
 
                 MyLog.Log(stract.ToString());
             }
             catch (Exception)
             {
             }
-            return strSlpBPLId;
+            return slpCode;
         }
 
         internal string GetCustomerPaymentGroupCode(string theIdCustomer)
@@ -503,11 +503,11 @@ namespace SAPB1Jaltatia
 
         internal string GetIdBankDeposit(string theDocNum, string theDocEntry,string theReceiptNum)
         {
-            string commonAccountsFk;
-            string commonAccountsFkValue = "";
+            string sqlq;
+            string bankId = "";
             try
             {
-                commonAccountsFk = " SELECT bank_id " +
+                sqlq = " SELECT bank_id " +
                                    " FROM t_bank_deposit_row " +
                                    " WHERE DOC_ENTRY = " +
                                    "  (SELECT DOC_ENTRY" +
@@ -517,14 +517,14 @@ namespace SAPB1Jaltatia
                                    " and RECEIPT_NUM = '" + EscapeSql(theReceiptNum) + "')";
 
 
-                commonAccountsFkValue = GetSingleValue(commonAccountsFk);
+                bankId = GetSingleValue(sqlq);
 
-                MyLog.Log("GetIdBankDeposit|" + commonAccountsFk + "|" + commonAccountsFkValue);
+                MyLog.Log("GetIdBankDeposit|" + sqlq + "|" + bankId);
             }
             catch (Exception)
             {
             }
-            return commonAccountsFkValue;
+            return bankId;
 
         }
 

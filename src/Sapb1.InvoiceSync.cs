@@ -98,9 +98,9 @@ namespace SAPB1Jaltatia
                                 continue;
                             }
 
-                            System.Data.DataRow DsCredito=GetCreditNote(R["target_doc_num"].ToString(), R["target_series"].ToString());
+                            System.Data.DataRow creditNote=GetCreditNote(R["target_doc_num"].ToString(), R["target_series"].ToString());
 
-                            if (Information.IsNothing(DsCredito))
+                            if (Information.IsNothing(creditNote))
                             {
                                 iResult = "[1] No se encontro la nota de credito asociada a esta factura anulada. |" + R["DOC_NUM"];
                                 SB.Length = 0;

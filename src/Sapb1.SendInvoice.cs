@@ -153,9 +153,9 @@ namespace SAPB1Jaltatia {
                         vResult = "[1] Error |" + _sErrMsg;
                     }
                     else {
-                        string resultocode = "";
-                        _erpConn.GetNewObjectCode(out resultocode);
-                        vResult = "[0] Factura enviada |" + resultocode;
+                        string newKey = "";
+                        _erpConn.GetNewObjectCode(out newKey);
+                        vResult = "[0] Factura enviada |" + newKey;
                     }
                     cls_helper.MyLog.Log(vResult);
                 }
@@ -309,9 +309,9 @@ namespace SAPB1Jaltatia {
                         vResult = "[1] Error |" + _sErrMsg;
                     }
                     else {
-                        string resultocode = "";
-                        _erpConn.GetNewObjectCode(out resultocode);
-                        vResult = "[0] Factura enviada |" + resultocode;
+                        string newKey = "";
+                        _erpConn.GetNewObjectCode(out newKey);
+                        vResult = "[0] Factura enviada |" + newKey;
                     }
                     cls_helper.MyLog.Log(vResult);
                 }
