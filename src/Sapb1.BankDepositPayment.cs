@@ -132,7 +132,7 @@ namespace SAPB1Jaltatia
                                 rec.Checks.CountryCode = "GT";
                                 rec.Checks.BankCode = Convert.ToString(thePaymentChecks.Rows[paymnt]["BANCK_CODE"]);
                                 if (!Information.IsDBNull(thePaymentChecks.Rows[paymnt]["TRNSFRABLE"]))
-                                    rec.Checks.Trnsfrable = (SAPbobsCOM.BoYesNoEnum)Convert.ToInt32(Interaction.IIf(thePaymentChecks.Rows[paymnt]["TRNSFRABLE"].ToString().ToLower() == "s", SAPbobsCOM.BoYesNoEnum.tYES, SAPbobsCOM.BoYesNoEnum.tNO));
+                                    rec.Checks.Trnsfrable = thePaymentChecks.Rows[paymnt]["TRNSFRABLE"].ToString().ToLower() == "s" ? SAPbobsCOM.BoYesNoEnum.tYES : SAPbobsCOM.BoYesNoEnum.tNO;
                                 else
                                 {
                                     rec.Checks.Trnsfrable = SAPbobsCOM.BoYesNoEnum.tNO;

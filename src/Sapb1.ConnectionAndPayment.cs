@@ -52,7 +52,7 @@ namespace SAPB1Jaltatia
                             oPayment.CashAccount = glAccount;
                                 oPayment.CashSum = 0;
 
-                                oPayment.Remarks = (string)(thePaymentCash.Rows[0]["DEP_SERIE"] + "|" + thePaymentCash.Rows[i]["DEP_DOC_NUM"]);
+                                oPayment.Remarks = thePaymentCash.Rows[0]["DEP_SERIE"] + "|" + thePaymentCash.Rows[i]["DEP_DOC_NUM"];
                                 oPayment.JournalRemarks = comments;
                                 oPayment.Reference1 = Microsoft.VisualBasic.Strings.Mid(depositBol, 1, 8);
                                 oPayment.CounterReference = Microsoft.VisualBasic.Strings.Mid(depositBol, 1, 8);
@@ -110,7 +110,7 @@ namespace SAPB1Jaltatia
                                 if (cashLines == 0)
                                     oPayment.CashSum = 0;
 
-                                oPayment.Remarks = (string)(thePaymentDeposits.Rows[i]["DEP_SERIE"] + "|" + thePaymentDeposits.Rows[i]["DEP_DOC_NUM"]);
+                                oPayment.Remarks = thePaymentDeposits.Rows[i]["DEP_SERIE"] + "|" + thePaymentDeposits.Rows[i]["DEP_DOC_NUM"];
                                 oPayment.JournalRemarks = comments;
                                 oPayment.Reference1 = Microsoft.VisualBasic.Strings.Mid(depositBol, 1, 8);
                                 oPayment.CounterReference = Microsoft.VisualBasic.Strings.Mid(depositBol, 1, 8);

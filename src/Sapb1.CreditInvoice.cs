@@ -42,7 +42,7 @@ public partial class Sapb1 : BaseImplementation
 					vInvoice.HandWritten = BoYesNoEnum.tNO;
 				}
 				
-				int PaymentGroupCode = int.Parse(GetCustomerPaymentGroupCode(theInvoice["CARD_CODE"].ToString()).ToString());
+				int PaymentGroupCode = int.Parse(GetCustomerPaymentGroupCode(theInvoice["CARD_CODE"].ToString()));
 				vInvoice.PaymentGroupCode = PaymentGroupCode;
 				cls_helper.MyLog.Log("vInvoice.PaymentGroupCode :" + vInvoice.PaymentGroupCode);
 
@@ -55,65 +55,65 @@ public partial class Sapb1 : BaseImplementation
                 switch (PaymentGroupCode)
                 {
                     case 24:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)0);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(0);
                         break; 
                     case 21:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)1080);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(1080);
                         break;
                     case 8:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)120);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(120);
                         break;
                     case 3:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)15);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(15);
                         break;
                     case 9:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)150);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(150);
                         break;
                     case 10:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)180);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(180);
                         break;
                     case 11:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)210);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(210);
                         break;
                     case 12:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)240);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(240);
 
                         break;
                     case 13:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)270);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(270);
                         break;
                     case 4:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)30);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(30);
                         break;
                     case 14:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)300);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(300);
 
                         break;
                     case 15:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)330);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(330);
 
                         break;
                     case 16:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)360);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(360);
 
                         break;
                     case 5:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)45);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(45);
                         break;
                     case 6:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)60);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(60);
                         break;
                     case 20:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)720);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(720);
                         break;
                     case 22:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)75);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(75);
                         break;
                     case 2:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)8);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(8);
                         break;
                     case 7:
-                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays((double)90);
+                        vInvoice.DocDueDate = vInvoice.DocDueDate.AddDays(90);
                         break;
                 }
                 cls_helper.MyLog.Log("vInvoice.DocDueDate :" + vInvoice.DocDueDate);
@@ -139,23 +139,23 @@ public partial class Sapb1 : BaseImplementation
                     {
                         if (Convert.ToString(theInvoice["CANCELED"]) == "Y")
                         {
-                            return retVal = "[1] Esta factura fue anulada";
+                            return "[1] Esta factura fue anulada";
                         }
                         else
                         {
-                            return retVal = "[1] Esta factura no ha sido firmada en FEL";
+                            return "[1] Esta factura no ha sido firmada en FEL";
                         }
                     }
                 }
                 else
                 {
-                    return retVal = "[1] Esta factura no tiene creada su documento FEL";
+                    return "[1] Esta factura no tiene creada su documento FEL";
                 }
 
                 DataSet dsFE = GetFelResolutionData(Convert.ToString(ds.Tables["T_FEL"].Rows[0]["SERIES"]));
                 if (dsFE.Tables["FE_RES"].Rows.Count > 0)
                 {
-                    vInvoice.UserFields.Fields.Item("U_FE_Establecimiento").Value = dsFE.Tables["FE_RES"].Rows[0]["U_CodigoEst"]; ;
+                    vInvoice.UserFields.Fields.Item("U_FE_Establecimiento").Value = dsFE.Tables["FE_RES"].Rows[0]["U_CodigoEst"];
                     vInvoice.UserFields.Fields.Item("U_FE_Status").Value = "02";          
                     vInvoice.UserFields.Fields.Item("U_FE_Mensaje").Value = "Documento creado exitosamente | Respuesta XML Guatefacturas = " + ds.Tables["T_FEL"].Rows[0]["ADENDA1"].ToString().Replace("&lt;", "<").Replace("&gt;", ">");
                     vInvoice.UserFields.Fields.Item("U_Direccion").Value = ds.Tables["T_FEL"].Rows[0]["ADDRESS"];
@@ -220,7 +220,7 @@ public partial class Sapb1 : BaseImplementation
                         
                         cls_helper.MyLog.Log("precio original: " + originalPrice);
 
-                        vInvoice.Lines.DiscountPercent = Convert.ToDouble(100.0 - originalPrice * 100.0 / vInvoice.Lines.UnitPrice);
+                        vInvoice.Lines.DiscountPercent = 100.0 - originalPrice * 100.0 / vInvoice.Lines.UnitPrice;
                         cls_helper.MyLog.Log("Calculo de DiscountPercent: 100 -" + originalPrice + "* 100.0R / " + vInvoice.Lines.UnitPrice);
                         cls_helper.MyLog.Log("vInvoice.Lines.UnitPrice: " + vInvoice.Lines.UnitPrice);
                         cls_helper.MyLog.Log("vInvoice.Lines.DiscountPercent: " + vInvoice.Lines.DiscountPercent);

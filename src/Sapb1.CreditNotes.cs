@@ -115,7 +115,6 @@ namespace SAPB1Jaltatia
 
         public override string SendCreditNotes(DataRow theDt, DataTable theDtDetail)
         {
-            string sReturn;
             var retVal = "";
             _startTime = DateAndTime.Now;
             
@@ -127,8 +126,7 @@ namespace SAPB1Jaltatia
                     var dtInvoice = GetInvoice(theDt["base_doc_num"].ToString(), theDt["base_series"].ToString());
                     if (dtInvoice.Tables["T_INVOICE"].Rows[0]["ESFA_STATUS"].ToString() != "1")
                     {
-                        sReturn = "[2] La Factura para esta nota de credito no ha sido enviada a SAP.";
-                        return sReturn;
+                        return "[2] La Factura para esta nota de credito no ha sido enviada a SAP.";
                     }
 
                     //-- 1. Get Credit Note entity
@@ -165,14 +163,12 @@ namespace SAPB1Jaltatia
                         }
                         catch (Exception ex)
                         {
-                            sReturn = "[2] Esta nota de credito no ha sido firmada en FEL";
-                            return sReturn;
+                            return "[2] Esta nota de credito no ha sido firmada en FEL";
                         }
                     }
                     else
                     {
-                        sReturn = "[1] Esta nota de credito no tiene creada su documento FEL";
-                        return sReturn;
+                        return "[1] Esta nota de credito no tiene creada su documento FEL";
                     }
 
                     //-- Obtener informacion de resolucion FEL y customizar campos
@@ -258,8 +254,7 @@ namespace SAPB1Jaltatia
             _elapsedTime = DateAndTime.Now.Subtract(_startTime);
             WriteToUi(retVal + " elapsed time: " + _elapsedTime.TotalSeconds.ToString() + " sec");
             cls_helper.MyLog.Log(" elapsed time: " + _elapsedTime.TotalSeconds.ToString());
-            sReturn = retVal;
-            return sReturn;
+            return retVal;
         }
 
         internal DataSet GetPendingCreditNotes()

@@ -23,7 +23,7 @@ namespace SAPB1Jaltatia
         internal DataSet GetPendingPaymentsInst(string depSerie, string depNum, string company_id)
         {
             StringBuilder loSql = new StringBuilder();
-            DataSet loDs = new DataSet(); ;
+            DataSet loDs = new DataSet();
             try
             {
                 loSql.Append(" SELECT DISTINCT A.*,  D.Vendedor_id from " + ConfigurationManager.AppSettings["eSFADB"] + ".dbo.T_PAYMENT A, ");
@@ -75,7 +75,7 @@ namespace SAPB1Jaltatia
         internal DataSet GetPaymentInvoicesInst(string theDocEntry, string theCompany)
         {
             StringBuilder loSql = new StringBuilder();
-            DataSet loDs = new DataSet(); ;
+            DataSet loDs = new DataSet();
             try
             {
                 loSql.Append(" SELECT A.*, B.VM_REFERENCE, C.vendedor_id as Vendedor_id ");
@@ -111,7 +111,7 @@ namespace SAPB1Jaltatia
         internal DataSet GetPaymentChecksInst(string theDocEntry, string theCompany)
         {
             StringBuilder loSql = new StringBuilder();
-            DataSet loDs = new DataSet(); ;
+            DataSet loDs = new DataSet();
             try
             {
                 loSql.Append(" select A.*, B.VM_REFERENCE, C.vendedor_id as Vendedor_id ");
@@ -146,7 +146,7 @@ namespace SAPB1Jaltatia
         internal DataSet GetPaymentDepositsInst(string theDocEntry, string theCompany)
         {
             StringBuilder loSql = new StringBuilder();
-            DataSet loDs = new DataSet(); ;
+            DataSet loDs = new DataSet();
             try
             {
                 loSql.Append(" select A.*, B.VM_REFERENCE, C.vendedor_id as Vendedor_id  ");
@@ -251,7 +251,7 @@ namespace SAPB1Jaltatia
                         billInform.Add(Convert.ToInt32(thePaymentDeposits["VM_REFERENCE"]), loTable);
                     }
 
-                    oIncomingPayment.TransferSum = Convert.ToDouble((oIncomingPayment.TransferSum + Math.Round((Convert.ToDouble(thePaymentDeposits["sum_applied"])), PymtPrecision)));
+                    oIncomingPayment.TransferSum = oIncomingPayment.TransferSum + Math.Round((Convert.ToDouble(thePaymentDeposits["sum_applied"])), PymtPrecision);
 
                     AddUpdDt(Convert.ToInt32(thePaymentDeposits["VM_REFERENCE"]), 0, Math.Round((Convert.ToDouble(thePaymentDeposits["sum_applied"])), PymtPrecision), InvToPay);
                     base.WriteToUi("Abonando Factura (DEPOSITO DIRECTO): " + thePaymentDeposits["VM_REFERENCE"] + " monto: " + Math.Round((Convert.ToDouble(thePaymentDeposits["sum_applied"])), PymtPrecision));

@@ -409,10 +409,10 @@ namespace SAPB1Jaltatia {
                             oDoc.HandWritten = BoYesNoEnum.tNO;
                             oDoc.DocDate = Conversions.ToDate(theSo["doc_date"]);
                             oDoc.DocDueDate = Conversions.ToDate(theSo["doc_due_date"]);
-                            oDoc.NumAtCard = Conversions.ToString(theSo["series"] + "-" + theSo["doc_num"]);
+                            oDoc.NumAtCard = theSo["series"] + "-" + theSo["doc_num"];
                             oDoc.CardCode = Conversions.ToString(theSo["card_code"]);
                             oDoc.SalesPersonCode = Conversions.ToInteger(theSo["slp_code"]);
-                            oDoc.Comments = Conversions.ToString(theSo["comments"] + ", serie: " + theSo["series"] + ", numero: " + theSo["doc_num"] + ", doc eSFA: " + theSo["doc_entry"]);
+                            oDoc.Comments = theSo["comments"] + ", serie: " + theSo["series"] + ", numero: " + theSo["doc_num"] + ", doc eSFA: " + theSo["doc_entry"];
 
                             cls_helper.MyLog.Log("SendSalesOrder p2");
 

@@ -8,7 +8,6 @@ namespace SAPB1Jaltatia {
     public partial class Sapb1: BaseImplementation {
 
         public override string SendInvoice(DataRow theInvoice,DataTable theInvoiceDetail) {
-            string vRes;
             string vResult = "";
             _startTime = DateTime.Now;
             try {
@@ -57,7 +56,7 @@ namespace SAPB1Jaltatia {
                         }
                         catch (Exception) {
                             if (Convert.ToString(theInvoice["CANCELED"])=="Y") return "[1] Esta factura fue anulada";
-                            return "[5] Esta factura no ha sido firmada en FEL"; ;
+                            return "[5] Esta factura no ha sido firmada en FEL";
                         }
                     }
                     else {
@@ -76,7 +75,7 @@ namespace SAPB1Jaltatia {
                         vInvoice.UserFields.Fields.Item("U_DoctoSerie").Value = vTable.Tables["T_FEL"].Rows[0]["FEL_SERIE"];
                         vInvoice.UserFields.Fields.Item("U_DoctoFiscal").Value = "S";
                         vInvoice.UserFields.Fields.Item("U_FE_Res").Value = resdata.Tables["FE_RES"].Rows[0]["Code"];
-                        vInvoice.NumAtCard   = Convert.ToString((vTable.Tables["T_FEL"].Rows[0]["FEL_SERIE"]+"-"+vTable.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"]));
+                        vInvoice.NumAtCard   = vTable.Tables["T_FEL"].Rows[0]["FEL_SERIE"]+"-"+vTable.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"];
                     }
                     
                     
@@ -167,11 +166,9 @@ namespace SAPB1Jaltatia {
             _elapsedTime = DateTime.Now.Subtract(_startTime);
             WriteToUi(vResult + " elapsed time: " + _elapsedTime.TotalSeconds.ToString() + " sec");
             cls_helper.MyLog.Log(" elapsed time: " + _elapsedTime.TotalSeconds.ToString());
-            vRes = vResult;
-            return vRes;
+            return vResult;
         }
         private String SendInvoiceCanceled(DataRow theInvoice,DataTable theInvoiceDetail) {
-            string vRes;
             string vResult = "";
             _startTime = DateTime.Now;
             try {
@@ -207,7 +204,7 @@ namespace SAPB1Jaltatia {
                                                            "dd/MM/yyyy",
                                                            CultureInfo.InvariantCulture,
                                                            DateTimeStyles.None);
-                    vInvoice.NumAtCard   = Convert.ToString((theInvoice["series"]+"-"+theInvoice["doc_num"]));
+                    vInvoice.NumAtCard   = theInvoice["series"]+"-"+theInvoice["doc_num"];
                     vInvoice.UserFields.Fields.Item("U_SNNit").Value = theInvoice["NIT"];
                     vInvoice.UserFields.Fields.Item("U_SNNombre").Value = theInvoice["CARD_NAME"];
                     vInvoice.UserFields.Fields.Item("U_DoctoGenServ").Value = "N";
@@ -228,7 +225,7 @@ namespace SAPB1Jaltatia {
                         }
                         catch (Exception) {
                             if (Convert.ToString(theInvoice["CANCELED"])=="Y") return "[1] Esta factura fue anulada";
-                            return "[1] Esta factura no ha sido firmada en FEL"; ;
+                            return "[1] Esta factura no ha sido firmada en FEL";
                         }
                     }
                     else {
@@ -245,7 +242,7 @@ namespace SAPB1Jaltatia {
                         vInvoice.UserFields.Fields.Item("U_Nombre").Value = vTable.Tables["T_FEL"].Rows[0]["CARD_NAME"];
                         vInvoice.UserFields.Fields.Item("U_FE_IDGFace").Value = vTable.Tables["T_FEL"].Rows[0]["FEL_AUT"];
                         vInvoice.UserFields.Fields.Item("U_DoctoSerie").Value = vTable.Tables["T_FEL"].Rows[0]["FEL_SERIE"];
-                        vInvoice.NumAtCard   = Convert.ToString((vTable.Tables["T_FEL"].Rows[0]["FEL_SERIE"]+"-"+vTable.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"]));
+                        vInvoice.NumAtCard   = vTable.Tables["T_FEL"].Rows[0]["FEL_SERIE"]+"-"+vTable.Tables["T_FEL"].Rows[0]["FEL_PREIMPRESO"];
                     }
                     
                     
@@ -323,8 +320,7 @@ namespace SAPB1Jaltatia {
             _elapsedTime = DateTime.Now.Subtract(_startTime);
             WriteToUi(vResult + " elapsed time: " + _elapsedTime.TotalSeconds.ToString() + " sec");
             cls_helper.MyLog.Log(" elapsed time: " + _elapsedTime.TotalSeconds.ToString());
-            vRes = vResult;
-            return vRes;
+            return vResult;
         }
 
     }  // last class
