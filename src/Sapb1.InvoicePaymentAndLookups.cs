@@ -372,18 +372,18 @@ namespace SAPB1Jaltatia
 
         internal DataSet GetFelDocumentInvoice(string theDocNum, string theDocSerie)
         {
-            StringBuilder stract = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             DataSet dset = new DataSet();
 
             try
             {
-                stract.Append("SELECT * ");
-                stract.Append("  FROM T_FEL ");
-                stract.Append("  WHERE SERIES = '" + EscapeSql(theDocSerie) + "'");
-                stract.Append("  AND DOC_NUM = '" + EscapeSql(theDocNum) + "'");
+                sql.Append("SELECT * ");
+                sql.Append("  FROM T_FEL ");
+                sql.Append("  WHERE SERIES = '" + EscapeSql(theDocSerie) + "'");
+                sql.Append("  AND DOC_NUM = '" + EscapeSql(theDocNum) + "'");
 
-                MyLog.Log(stract.ToString());
-                dset.Tables.Add(DBManager.GetDatatable(stract.ToString(), false, "T_FEL"));
+                MyLog.Log(sql.ToString());
+                dset.Tables.Add(DBManager.GetDatatable(sql.ToString(), false, "T_FEL"));
 
             }
             catch (Exception)
@@ -395,18 +395,18 @@ namespace SAPB1Jaltatia
 
         internal string GetSlpCodeByUser(string theUser)
         {
-            StringBuilder stract = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             var slpCode = "";
 
             try
             {
-                stract.Append("SELECT vendedor_id ");
-                stract.Append("  FROM T_USER ");
-                stract.Append("  WHERE USER_ID = '" + EscapeSql(theUser) + "'");
+                sql.Append("SELECT vendedor_id ");
+                sql.Append("  FROM T_USER ");
+                sql.Append("  WHERE USER_ID = '" + EscapeSql(theUser) + "'");
 
-                slpCode = GetSingleValue(stract.ToString());
+                slpCode = GetSingleValue(sql.ToString());
 
-                MyLog.Log(stract.ToString());
+                MyLog.Log(sql.ToString());
             }
             catch (Exception)
             {
@@ -416,18 +416,18 @@ namespace SAPB1Jaltatia
 
         internal string GetSlpCodeByRoute(string theRoute)
         {
-            StringBuilder stract = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             var slpCode = "";
 
             try
             {
-                stract.Append("SELECT vendedor_id ");
-                stract.Append("  FROM T_USER a join T_ROUTE b on a.user_id = b.sale_employee_id ");
-                stract.Append($"  WHERE b.route_id = '{EscapeSql(theRoute)}'");
+                sql.Append("SELECT vendedor_id ");
+                sql.Append("  FROM T_USER a join T_ROUTE b on a.user_id = b.sale_employee_id ");
+                sql.Append($"  WHERE b.route_id = '{EscapeSql(theRoute)}'");
 
-                slpCode = GetSingleValue(stract.ToString());
+                slpCode = GetSingleValue(sql.ToString());
 
-                MyLog.Log(stract.ToString());
+                MyLog.Log(sql.ToString());
             }
             catch (Exception)
             {
@@ -437,17 +437,17 @@ namespace SAPB1Jaltatia
 
         internal string GetCustomerPaymentGroupCode(string theIdCustomer)
         {
-            StringBuilder stract = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             var strCustomerPaymentGroupCode = "";
             try
             {
-                stract.Append("SELECT groupNum ");
-                stract.Append("  FROM t_customer ");
-                stract.Append("  WHERE customer_id = '" + EscapeSql(theIdCustomer) + "'");
+                sql.Append("SELECT groupNum ");
+                sql.Append("  FROM t_customer ");
+                sql.Append("  WHERE customer_id = '" + EscapeSql(theIdCustomer) + "'");
 
-                strCustomerPaymentGroupCode = GetSingleValue(stract.ToString());
+                strCustomerPaymentGroupCode = GetSingleValue(sql.ToString());
 
-                MyLog.Log(stract.ToString());
+                MyLog.Log(sql.ToString());
             }
             catch (Exception)
             {
@@ -457,19 +457,19 @@ namespace SAPB1Jaltatia
 
         internal DataSet GetFelResolutionData(string resolutionCode)
         {
-            StringBuilder stract = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             DataSet dset = new DataSet();
 
             try
             {
-                stract.Append("SELECT * FROM ");
+                sql.Append("SELECT * FROM ");
                 if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["SAPLinkServer"]))
-                    stract.Append("[" + ConfigurationManager.AppSettings["SAPLinkServer"] + "].");
-                stract.Append("[" + ConfigurationManager.AppSettings["DIdbName"] +
+                    sql.Append("[" + ConfigurationManager.AppSettings["SAPLinkServer"] + "].");
+                sql.Append("[" + ConfigurationManager.AppSettings["DIdbName"] +
                              "].[dbo].[@FE_RES] WHERE U_Serie = '" + EscapeSql(resolutionCode) + "'");
 
-                MyLog.Log(stract.ToString());
-                dset.Tables.Add(DBManager.GetDatatable(stract.ToString(), false, "FE_RES"));
+                MyLog.Log(sql.ToString());
+                dset.Tables.Add(DBManager.GetDatatable(sql.ToString(), false, "FE_RES"));
             }
             catch (Exception)
             {
@@ -480,18 +480,18 @@ namespace SAPB1Jaltatia
 
         internal DataSet GetInvoice(string docNum, string theDocSerie)
         {
-            StringBuilder stract = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             DataSet dset = new DataSet();
 
             try
             {
-                stract.Append("SELECT * ");
-                stract.Append("  FROM T_INVOICE ");
-                stract.Append("  WHERE SERIES = '" + EscapeSql(theDocSerie) + "'");
-                stract.Append("  AND DOC_NUM = '" + EscapeSql(docNum) + "'");
+                sql.Append("SELECT * ");
+                sql.Append("  FROM T_INVOICE ");
+                sql.Append("  WHERE SERIES = '" + EscapeSql(theDocSerie) + "'");
+                sql.Append("  AND DOC_NUM = '" + EscapeSql(docNum) + "'");
 
-                MyLog.Log(stract.ToString());
-                dset.Tables.Add(DBManager.GetDatatable(stract.ToString(), false, "T_INVOICE"));
+                MyLog.Log(sql.ToString());
+                dset.Tables.Add(DBManager.GetDatatable(sql.ToString(), false, "T_INVOICE"));
 
             }
             catch (Exception)
